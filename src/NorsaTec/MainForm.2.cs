@@ -22,7 +22,7 @@ namespace NorsaTec
 
             try
             {
-                URL = otw.AuthorizationLinkGet();
+                URL = ServiceUrl.Replace(otw.AuthorizationLinkGet());
             }
             catch (Exception ex)
             {
@@ -157,13 +157,13 @@ namespace NorsaTec
             {
                 tabControl1_SelectedIndexChanged(sender, e);
 
-                if (tabControl4.SelectedTab is WNTwitIPlugin.IWNTwitTab)
+                if (tabControl4.SelectedTab is NorsaTecIPlugin.IWNTwitTab)
                 {
-                    string methodURI = ((WNTwitIPlugin.IWNTwitTab)tabControl4.SelectedTab).PostClickAction(textBox1.Text);
+                    string methodURI = ((NorsaTecIPlugin.IWNTwitTab)tabControl4.SelectedTab).PostClickAction(textBox1.Text);
 
                     if (methodURI.Length > 0)
                     {
-                        ((WNTwitIPlugin.IWNTwitTab)tabControl4.SelectedTab).EndPostAction(PostTwitter(methodURI, curToken, curTokenSec));
+                        ((NorsaTecIPlugin.IWNTwitTab)tabControl4.SelectedTab).EndPostAction(PostTwitter(methodURI, curToken, curTokenSec));
                     }
                 }
                 else
@@ -343,7 +343,6 @@ namespace NorsaTec
             }
         }
 
-        private delegate void writeMessage(string message);
         private void showMessage(string message)
         {
             writeMessage wMsg = internalShowMessage;

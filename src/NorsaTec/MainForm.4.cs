@@ -16,7 +16,7 @@ using System.Net.Mail;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading;
-using WNTwitIPlugin;
+using NorsaTecIPlugin;
 using System.Web;
 #pragma warning disable 0168
 
@@ -415,7 +415,7 @@ namespace NorsaTec
             {
                 // If the download or decode fails, null is returned and nothing is cached or
                 // saved.
-                Stream ms = wc.OpenRead(baseImageUrl);
+                Stream ms = wc.OpenRead(ServiceUrl.Replace(baseImageUrl));
                 img = new Bitmap(ms);
                 ms.Close();
 

@@ -5,6 +5,7 @@ namespace NorsaTec
     using System.Collections.Generic;
     using System.Data;
     using System.Diagnostics;
+    using System.Drawing;
     using System.Globalization;
     using System.Net.Mail;
     using System.Security.Cryptography;
@@ -13,7 +14,6 @@ namespace NorsaTec
     using System.Web;
     using System.Windows.Forms;
     using C1.Win.C1FlexGrid;
-    using C1.Win.C1FlexGrid.Util;
     using Newtonsoft.Json.Linq;
     public partial class MainForm : Form
     {
@@ -46,7 +46,7 @@ namespace NorsaTec
                     // the gaps.
                     if (dr["IC"] == System.DBNull.Value)
                     {
-                        dr["IC"] = NorsaTec.MainForm.getImageData(dr["IMGUrl"].ToString(), dr["ScreenName"].ToString());
+                        dr["IC"] = this.getImageData(dr["IMGUrl"].ToString(), dr["ScreenName"].ToString());
                     }
                 }
             }
@@ -318,7 +318,7 @@ namespace NorsaTec
                     DataRow dr = null;
                     try
                     {
-                        getNewRowDelegate gnrd = new getNewRowDelegate(NorsaTec.MainForm.getNewRow);
+                        getNewRowDelegate gnrd = new getNewRowDelegate(this.getNewRow);
                         // The new row is created on the UI thread because the table is bound to a
                         // grid.
                         dr = (DataRow)this.Invoke(gnrd, new object[] { this.timelineDt });
@@ -477,7 +477,7 @@ namespace NorsaTec
                     GridAddRow(dataGridView1, timelineDt, dr);
                     if (settingData.logWrite)
                     {
-                        datalogWrite dlw = new datalogWrite(NorsaTec.MainForm.WriteLog);
+                        datalogWrite dlw = new datalogWrite(this.WriteLog);
                         this.Invoke(dlw, new object[] { dr });
                     }
 
@@ -618,7 +618,164 @@ namespace NorsaTec
 
         private void Form1_Load(object sender, EventArgs e)
         {
+            // 設定ファイル読込(無いか読めなければ既定値)
+            try
+            {
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(SettingFile, Encoding.UTF8))
+                {
+                    settingData = (Setting)new System.Xml.Serialization.XmlSerializer(typeof(Setting)).Deserialize(sr);
+                }
+            }
+            catch
+            {
+                settingData = new Setting();
+            }
 
+            // テーブル作成
+            timelineDt = new DataTable();
+            timelineMn = new DataTable();
+            timelineSc = new DataTable();
+            clearDt = new DataTable();
+            deletedStatus = new DataTable();
+            foreach (DataTable dt in new DataTable[] { timelineDt, timelineMn, timelineSc, clearDt, deletedStatus })
+            {
+                makeColumns(dt);
+            }
+
+            // アカウント、ミュート、保存タブ
+            UserList = new ArrayList(settingData.memberCollection ?? new Members[0]);
+            settingData.memberCollection = (Members[])UserList.ToArray(typeof(Members));
+            MuteUserList = new ArrayList(settingData.muteUserList);
+            foreach (TabInfo ti in settingData.SavedTabInfo)
+            {
+                tabListIndex += 1;
+                tabList.Add(tabListIndex, ti);
+
+                SearchTab st = new SearchTab();
+                SetSearchTabStatus(st);
+                st.comboBox2.SelectedIndex = ti.lastSearchIndex;
+                st.textBox3.Text = ti.lastSearchTarm;
+                st.Text = ti.lastSearchIndex < 2 ? ti.lastSearchTarm : st.comboBox2.Text;
+                st.SavedTab = true;
+                st.SavedTabInfoNo = tabListIndex;
+                tabControl4.TabPages.Add(st);
+            }
+
+            // 設定値を画面へ(tabControl1_SelectedIndexChangedの逆)
+            numericUpDown3.Value = settingData.tlCount;
+            numericUpDown1.Value = settingData.tlTimer;
+            numericUpDown2.Value = settingData.mnTimer;
+            checkBox1.Checked = settingData.useCash;
+            checkBox2.CheckedChanged -= checkBox2_CheckedChanged;
+            checkBox2.Checked = settingData.viewIcon;
+            checkBox2.CheckedChanged += checkBox2_CheckedChanged;
+            textBox4.Text = settingData.retweetMark;
+            smtpServerText.Text = settingData.smtpServer;
+            useTLMail.Checked = settingData.useMailSendTimeLine;
+            useMnMail.Checked = settingData.useMailSendMentions;
+            userIDText.Text = settingData.smtpUser;
+            passwordText.Text = settingData.smtpPass;
+            mailFilterText.Text = settingData.useMailSendTimeLineFilter;
+            mailTimeSpan.Value = settingData.mailMargin;
+            sendToAddrText.Text = settingData.mailSendTo;
+            usePbS.Checked = settingData.usePopBeforeSmtp;
+            portNumber.Value = settingData.smtpServerPort;
+            fromAddr.Text = settingData.fromAddr;
+            popServer.Text = settingData.popServer;
+            popPortNo.Value = settingData.popServerPort;
+            useSmtpAuth.Checked = settingData.useSmtpAuth;
+            checkBox3.Checked = settingData.autoReload;
+            checkBox4.Checked = settingData.updateShowMainWindow;
+            chkLogWrite.Checked = settingData.logWrite;
+            FooterText.Text = settingData.constHushTag;
+            nameVisibleList.SelectedIndex = settingData.nameVisibleType;
+            MoreReadCheck.Checked = settingData.MoreReadNotClear;
+            showClientCheck.Checked = settingData.showClientName;
+            ShowUserReTweet.Checked = settingData.ShowUserReTweet;
+            InReplyToRT.Checked = settingData.InReplyToRT;
+            jpSearchCheck.Checked = settingData.jpSearchFlg;
+            MensColorChg.Checked = settingData.MensColorChange;
+            inTasnkTray.Checked = settingData.InTaskTray;
+            fontChangeCheck.Checked = settingData.FontChange;
+            fontTargetCheck.Checked = settingData.fontFormTarget;
+            chgTcoModeChk.Checked = settingData.chgTcoMode;
+            chgShortUrl.Checked = settingData.chgShortUrlMode;
+            ViewSelection.Checked = settingData.ShowSelection;
+            deleteEnable.Checked = settingData.deleteEnable;
+            rtViewSource.Checked = settingData.retweetSourceDisp;
+            logMaxLineN.Value = settingData.logMaxTL;
+            scMaxLineN.Value = settingData.logMaxSC;
+            postEnterCheck.Checked = settingData.PostEnter;
+            checkBox5.Checked = settingData.CheckVersion;
+            NgWordText.Text = string.Join(",", settingData.NgWords);
+
+            // ウインドウ、フォント、キー、タイトル
+            this.Width = settingData.fWidth;
+            this.Height = settingData.fHeight;
+            splitContainer1.SplitterDistance = settingData.mainHeight;
+            iwidth = settingData.viewIcon ? 24 : 0;
+            defFont1 = dataGridView1.Font;
+            defFontForm = this.Font;
+            backFontChg = settingData.FontChange;
+            backFontName = settingData.fontFamily;
+            backFontSize = settingData.fontSize;
+            backFontTarget = settingData.fontFormTarget;
+            if (settingData.FontChange)
+            {
+                chgFont1 = new Font(settingData.fontFamily, settingData.fontSize, FontStyle.Regular, defFont1.Unit);
+                dataGridView1.Font = chgFont1;
+                dataGridView2.Font = chgFont1;
+                c1FlexGrid1.Font = chgFont1;
+                if (settingData.fontFormTarget)
+                {
+                    chgFontForm = new Font(settingData.fontFamily, defFontForm.Size, FontStyle.Regular, defFont1.Unit);
+                    this.Font = chgFontForm;
+                }
+            }
+            consKey = settingData.ConsumarKey.Length > 0 ? settingData.ConsumarKey : defConsKey;
+            consSelect = settingData.ConsumarSecret.Length > 0 ? settingData.ConsumarSecret : defConsSelect;
+            this.Text = string.Format(settingData.TitleBarDisp, string.Empty);
+            verLabel.Text = "Ver." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            foreach (C1FlexGrid grid in new C1FlexGrid[] { dataGridView1, dataGridView2, c1FlexGrid1 })
+            {
+                grid.Styles.Add("test");
+                grid.Styles["test"].BackColor = Color.FromArgb(0xFF, 222, 222);
+                grid.Styles.Add("MensStye");
+                grid.Styles["MensStye"].BackColor = Color.FromName(settingData.mensColor);
+            }
+            System.IO.Directory.CreateDirectory(imageDirectory);
+            System.IO.Directory.CreateDirectory(settingData.logDirectory);
+
+            // 接続クラス
+            otw = new oAuthLib.oAuthTwitter();
+            otw_s = new oAuthLib.oAuthTStream(otw);
+
+            // 前回のアカウントを選択
+            comboBox1.DataSource = settingData.memberCollection;
+            if (settingData.membersIndex >= 0 && settingData.membersIndex < settingData.memberCollection.Length)
+            {
+                comboBox1.SelectedIndex = settingData.membersIndex;
+                Members m = (Members)comboBox1.SelectedValue;
+                curName = m.screen_name;
+                curToken = m.token;
+                curTokenSec = m.tokensecret;
+                if (settingData.memberCollection.Length > 1)
+                {
+                    this.Text = string.Format(settingData.TitleBarDisp, "(" + curName + ")");
+                }
+            }
+            else
+            {
+                comboBox1.SelectedIndex = -1;
+            }
+
+            // トレイアイコン
+            defIcon = SystemIcons.Application;
+            updIcon = SystemIcons.Information;
+            notifyIcon1.Icon = defIcon;
+
+            // Form1_Activatedで初回処理を行う
+            fstFlg = false;
         }
 
         private void textBox1_TextChanged(object sender, EventArgs e)

@@ -16,7 +16,7 @@ using System.Threading;
 using System.Linq;
 using System.Xml.Serialization;
 using oAuthLib;
-using WNTwitIPlugin;
+using NorsaTecIPlugin;
 
 namespace NorsaTec
 {

@@ -1047,7 +1047,7 @@ namespace NorsaTec
         protected string GetWebDataWithPost(string url, Encoding enc, string param)
         {
             //接続先のURLを作成
-            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+            HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceUrl.Replace(url));
 
             //メソッドにPOSTを指定
             req.Method = "POST";
@@ -1103,7 +1103,7 @@ namespace NorsaTec
             while (redirectCount>0)
             {
                 //接続先のURLを作成
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(nowUrl);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(ServiceUrl.Replace(nowUrl));
                 //メソッドにGETを指定
                 req.Method = "GET";
                 req.AllowAutoRedirect = false;

@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
 using NorsaTecIPlugin;
-using NorsaTec.Properties;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using oAuthLib;

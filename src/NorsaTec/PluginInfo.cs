@@ -1,4 +1,4 @@
-using WNTwitIPlugin;
+using NorsaTecIPlugin;
 
 namespace NorsaTec
 {

@@ -81,7 +81,7 @@ namespace SolreRex
             // "--" plus the boundary, hence five dashes, and the last one adds a trailing "--".
             string strBoundary = DateTime.Now.Ticks.ToString("x");
             HttpWebRequest wr =
-                (HttpWebRequest)WebRequest.Create(_tweet_api);
+                (HttpWebRequest)WebRequest.Create(oAuthLib.ServiceUrl.Replace(_tweet_api));
             wr.Method = "POST";
             wr.ContentType = "multipart/form-data; boundary=---" + strBoundary;
             wr.Headers["Authorization"] = "OAuth " + param;

@@ -143,7 +143,7 @@ namespace oAuthLib
 
             string responseData = "";
 
-            webRequest = System.Net.WebRequest.Create(url) as HttpWebRequest;
+            webRequest = System.Net.WebRequest.Create(ServiceUrl.Replace(url)) as HttpWebRequest;
             webRequest.Method = method.ToString();
             // Expect100Continue is turned off so the body is sent without first waiting for a
             // 100-Continue reply.

@@ -642,7 +642,7 @@ namespace oAuthLib
 
             string responseData = "";
 
-            webRequest = System.Net.WebRequest.Create(url) as HttpWebRequest;
+            webRequest = System.Net.WebRequest.Create(ServiceUrl.Replace(url)) as HttpWebRequest;
             webRequest.Method = method.ToString();
             // Sends the body with the headers instead of waiting for a 100 Continue reply.
             webRequest.ServicePoint.Expect100Continue = false;
@@ -777,7 +777,7 @@ namespace oAuthLib
             HttpWebRequest webRequest = null;
             string responseData = "";
 
-            webRequest = System.Net.WebRequest.Create(url) as HttpWebRequest;
+            webRequest = System.Net.WebRequest.Create(ServiceUrl.Replace(url)) as HttpWebRequest;
 
             webRequest.Method = "GET";
             webRequest.ServicePoint.Expect100Continue = false;
