@@ -150,9 +150,21 @@ namespace NorsaTec.Tests
             return form;
         }
 
+        /// <summary>Closes the window, then lets go of the named mutex as the process's end would.</summary>
         public static void Close(MainForm form)
         {
-            Run(() => form.Close());
+            Run(() =>
+            {
+                form.Close();
+                Mutex mutex = Get<Mutex>(form, "mutex");
+                try
+                {
+                    while (mutex != null) mutex.ReleaseMutex();
+                }
+                catch (ApplicationException)
+                {
+                }
+            });
         }
     }
 }
