@@ -232,7 +232,7 @@ namespace NorsaTec
                         "https://api.twitter.com/1.1/users/show.json?screen_name=" + twEnc(textBox3.Text.Trim().Replace("@", String.Empty)),
                         String.Empty);
                     JObject jo = JObject.Parse(res);
-                    pm = "follow=" + getStringValue(jo["user"], "id");
+                    pm = "follow=" + getStringValue(jo, "id");
                 }
                 catch
                 {
