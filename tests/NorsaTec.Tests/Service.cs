@@ -42,6 +42,13 @@ namespace NorsaTec.Tests
             return s;
         }
 
+        /// <summary>Posts to the service as another user, as that user's own client would.</summary>
+        public static string Post(string token, string secret, string url, string data)
+        {
+            oAuthLib.oAuthTwitter client = new oAuthLib.oAuthTwitter { ConsumerKey = "key", ConsumerSecret = "secret", Token = token, TokenSecret = secret };
+            return client.oAuthWebRequest(oAuthLib.oAuthTwitter.Method.POST, url, data);
+        }
+
         public static void Write(Setting s)
         {
             using (StreamWriter sw = new StreamWriter("Setting.xml"))
