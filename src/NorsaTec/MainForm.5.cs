@@ -749,6 +749,7 @@ namespace NorsaTec
             // 接続クラス
             otw = new oAuthLib.oAuthTwitter();
             otw_s = new oAuthLib.oAuthTStream(otw);
+            loadPlugins();
 
             // 前回のアカウントを選択
             comboBox1.DataSource = settingData.memberCollection;

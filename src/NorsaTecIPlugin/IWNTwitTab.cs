@@ -25,11 +25,16 @@ namespace NorsaTecIPlugin
         /// <summary>タブの種別</summary>
         public IWNTwitType stype = IWNTwitType.Tab;
 
+        /// <summary>行メニューに出す名前(起動時に本体が読む)</summary>
+        public abstract string MenuName { get; }
+        /// <summary>行メニューでどの種別(#tag, URL, @user)の下に出すか(起動時に本体が読む)</summary>
+        public abstract SupportType Support { get; }
+
         /// <summary>メニューから開かれた時、対象の種別と文字列(#tag, URL, @user)を受け取る</summary>
         public abstract void OpenAction(SupportType type, string text);
         /// <summary>非同期呼び出しの結果(UIスレッドで呼ばれる)</summary>
         public abstract void NotSyncWebDataReturns(string id, string data);
-        /// <summary>POST押下時。投稿するURIを返す(空なら投稿しない)</summary>
+        /// <summary>POST押下時。投稿する本文を返す(本体が status として投稿する。空なら投稿しない)</summary>
         public abstract string PostClickAction(string text);
         /// <summary>投稿の結果</summary>
         public abstract void EndPostAction(bool result);
