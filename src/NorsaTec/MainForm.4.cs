@@ -769,6 +769,9 @@ namespace NorsaTec
         /// <param name="e"></param>
         private void del_Click(object sender, System.EventArgs e)
         {
+            // The row is taken before the confirm box: rows the stream adds while it is open move
+            // it down the grid.
+            DataRow row = ((DataRowView)tmpLine.Rows[tmpLineNo].DataSource).Row;
             if (MessageBox.Show(this, "削除してもよろしいですか？", "確認",
                 MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != DialogResult.OK)
             {
@@ -777,7 +780,7 @@ namespace NorsaTec
             // The row is removed locally whatever the server returns, because postFromId reports
             // no result.
             postFromId(0, tmpId);
-            tmpLine.Rows.Remove(tmpLineNo);
+            row.Table.Rows.Remove(row);
         }
 
         /// <summary>
@@ -1190,6 +1193,11 @@ namespace NorsaTec
                         }
                         this.Font = defFontForm;
                     }
+                    // 適用した値を次の比較の「変更前」にする(元に戻した時も適用されるように)
+                    backFontChg = settingData.FontChange;
+                    backFontName = settingData.fontFamily;
+                    backFontSize = settingData.fontSize;
+                    backFontTarget = settingData.fontFormTarget;
                 }
             }
 

@@ -640,12 +640,12 @@ namespace NorsaTec
                             // getFollowerCheck runs on a thread-pool thread via BeginInvoke, so
                             // the menu is shown without waiting for the network.
                             cmenu.Tag = 0;
+                            // Kept in a field so the background follow check can reach this menu
+                            // and update followItem after it opens. It is set before the check
+                            // starts, which otherwise may find the previous menu and give up.
+                            tmpStrip = cmenu;
                             simpleDelegate sd = new simpleDelegate(getFollowerCheck);
                             sd.BeginInvoke(null, null);
-
-                            // Kept in a field so the background follow check can reach this menu
-                            // and update followItem after it opens.
-                            tmpStrip = cmenu;
                         }
 
                         // MousePosition is in screen coordinates, and the menu is shown relative
