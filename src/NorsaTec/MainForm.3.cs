@@ -292,6 +292,8 @@ namespace NorsaTec
                                 case 11:
                                     condition = condition.Replace("count=", "per_page=");
                                     condition += "&" + curst.moreReadFunc1;
+                                    // lastUrl has no query, so the list's owner and slug (lastSTeam2, "@user/list") go here.
+                                    condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastSTeam2.Split('/')[1], curst.lastSTeam2.Split('/')[0].Replace("@", ""));
                                     break;
 
                                 case 2:
@@ -341,11 +343,14 @@ namespace NorsaTec
                                 condition += "&" + curst.moreReadFunc1;
                                 // Entities are requested here no matter what chgTcoMode is set to.
                                 condition += "&include_entities=t";
+                                // A user tab names its user again, as read-more does; without it the signed-in user's posts come back.
+                                if (curst.lastSearchType == 1) condition += "&screen_name=" + curst.moreReadFunc2;
                                 break;
 
                             case 11:
                                 condition = condition.Replace("count=", "per_page=");
                                 condition += "&" + curst.moreReadFunc1;
+                                condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastSTeam2.Split('/')[1], curst.lastSTeam2.Split('/')[0].Replace("@", ""));
                                 break;
 
                             case 2:

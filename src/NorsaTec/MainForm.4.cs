@@ -1159,6 +1159,7 @@ namespace NorsaTec
                         chgFont1 = new Font(settingData.fontFamily, settingData.fontSize, FontStyle.Regular, defFont1.Unit);
                         this.dataGridView1.Font = chgFont1;
                         this.dataGridView2.Font = chgFont1;
+                        this.c1FlexGrid1.Font = chgFont1;
                         foreach (TabPage tptar in tabControl4.TabPages)
                         {
                             if (tptar is SearchTab)
@@ -1183,6 +1184,7 @@ namespace NorsaTec
                     {
                         this.dataGridView1.Font = defFont1;
                         this.dataGridView2.Font = defFont1;
+                        this.c1FlexGrid1.Font = defFont1;
                         foreach (TabPage tptar in tabControl4.TabPages)
                         {
                             if (tptar is SearchTab)

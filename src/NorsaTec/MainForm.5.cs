@@ -749,6 +749,8 @@ namespace NorsaTec
             // 接続クラス
             otw = new oAuthLib.oAuthTwitter();
             otw_s = new oAuthLib.oAuthTStream(otw);
+            otw_s.OnRecieve += otw_s_OnRecieve;
+            otw_s.OnDataOff += otw_s_OnDataOff;
             loadPlugins();
 
             // 前回のアカウントを選択

@@ -1276,14 +1276,17 @@ namespace NorsaTec
 
                 if (newMaxVal != DBNull.Value)
                 {
-                    newMaxVal = decimal.Parse(newMaxVal.ToString()) + 1;
+                    // since_idはその値より新しいものを返すので、最大値そのものを渡す
+                    newMaxVal = decimal.Parse(newMaxVal.ToString());
                 }
 
                 if (newMaxVal != null)
                 {
-                    stab.moreReadFunc1 = "sinse_id=" + newMaxVal.ToString();
+                    stab.moreReadFunc1 = "since_id=" + newMaxVal.ToString();
                 }
             }
+            //更新するのはこのタブ(updateTimeLineはcurstを読む)
+            curst = stab;
             udlgt = new updateDataDelegateOrigin(updateTimeLine);
             iAsyncResult = udlgt.BeginInvoke(11, 0, null, null);
         }

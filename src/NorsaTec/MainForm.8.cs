@@ -45,7 +45,8 @@ namespace NorsaTec
         {
             bool del = false;
             bool boolCheck = false;
-            foreach (TabPage tp in tabControl4.TabPages) 
+            // 閉じると一覧が詰まるので、コピーを回す(Monoでは次のタブが飛ばされる)
+            foreach (TabPage tp in new System.Collections.ArrayList(tabControl4.TabPages))
             {
                 if (tp is SearchTab)
                 {
@@ -67,6 +68,9 @@ namespace NorsaTec
                         if (boolCheck)
                         {
                             tabList.Remove(((SearchTab)tp).SavedTabInfoNo);
+                            // 設定にも反映する(TabSaveToolStripMenuItem_Clickと同じ)
+                            settingData.SavedTabInfo = new TabInfo[tabList.Count];
+                            tabList.Values.CopyTo(settingData.SavedTabInfo, 0);
                             tp.Dispose();
                         }
                     }
@@ -267,7 +271,7 @@ namespace NorsaTec
 
         private void linkLabel1_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Process.Start("http://labo.example/?cid=56904");
+            Process.Start(ServiceUrl.Replace("http://labo.example/?cid=56904"));
         }
 
         private void button9_Click(object sender, EventArgs e)

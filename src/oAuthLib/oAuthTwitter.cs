@@ -822,7 +822,9 @@ namespace oAuthLib
                 {
                     string responseData = responseReader.ReadLine();
                     errCnt = 0;
-                    if (responseData == null)
+                    // A newer reader may have started while this one waited for the line; it passes
+                    // the same line on, so this one stops without it.
+                    if (responseData == null || RKey != localKey)
                     {
                         break;
                     }

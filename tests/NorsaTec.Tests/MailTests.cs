@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using oAuthLib;
 using TwitterServer;
 using Xunit;
 
@@ -46,10 +45,9 @@ namespace NorsaTec.Tests
 
         static void BobPosts(params string[] texts)
         {
-            oAuthTwitter bob = new oAuthTwitter { ConsumerKey = "YOUR_CONSUMER_KEY", ConsumerSecret = "YOUR_CONSUMER_SECRET", Token = Service.BobToken, TokenSecret = Service.BobSecret };
             foreach (string text in texts)
             {
-                bob.oAuthWebRequest(oAuthTwitter.Method.POST, "https://api.twitter.com/1.1/statuses/update.json", "status=" + Uri.EscapeDataString(text));
+                Service.Post(Service.BobToken, Service.BobSecret, "https://api.twitter.com/1.1/statuses/update.json", "status=" + Uri.EscapeDataString(text));
             }
         }
 

@@ -25,6 +25,9 @@ namespace NorsaTec.Tests
         static void EnsureStarted()
         {
             if (marshal != null) return;
+            // Closed windows leave stream threads waiting to reconnect (the process would have
+            // ended): enough pool threads keep them from delaying the next test's loads.
+            ThreadPool.SetMinThreads(100, 100);
             ManualResetEvent ready = new ManualResetEvent(false);
             Control created = null;
             Thread thread = new Thread(() =>
@@ -76,7 +79,7 @@ namespace NorsaTec.Tests
         }
 
         /// <summary>Waits until the condition, checked on the UI thread, holds.</summary>
-        public static void Wait(Func<bool> condition, int ms = 15000)
+        public static void Wait(Func<bool> condition, int ms = 30000)
         {
             DateTime limit = DateTime.Now.AddMilliseconds(ms);
             while (!Run(condition))
