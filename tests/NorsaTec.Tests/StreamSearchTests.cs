@@ -67,10 +67,11 @@ namespace NorsaTec.Tests
                 string[] pages = { "tabPage1", "tabPage2", "tabPage5" }, tables = { "timelineDt", "timelineMn", "timelineSc" };
                 Ui.Run(() => Pause(form, pages));
                 Dave("@alice kayak four");
-                Ui.Wait(() => tables.All(t => Ui.Get<DataTable>(form, t + "Cpy").Rows.Count == 1));
+                // the held count reaches the status bar just after the row reaches its copy table
+                Ui.Wait(() => tables.All(t => Ui.Get<DataTable>(form, t + "Cpy").Rows.Count == 1)
+                    && System.Text.RegularExpressions.Regex.IsMatch(Ui.Get<ToolStripStatusLabel>(form, "toolStripStatusLabel2").Text, "^(Home|Mentions|Search)表示保留件数\\(1\\)$"));
                 Ui.Run(() =>
                 {
-                    Assert.Matches("^(Home|Mentions|Search)表示保留件数\\(1\\)$", Ui.Get<ToolStripStatusLabel>(form, "toolStripStatusLabel2").Text);
                     Assert.All(tables, t => Assert.Empty(Ui.Get<DataTable>(form, t).Select("StatusOrigin='@alice kayak four'")));
                     Assert.Equal("StreamSearch(P)", Ui.Get<TabPage>(form, "tabPage5").Text);
                     Pause(form, pages);
