@@ -1195,6 +1195,9 @@ namespace NorsaTec
 
                 //ストリーム接続終了要求（タイミングシビア）
                 tabControl1_SelectedIndexChanged(sender, e);
+                // otw_OnDataOff ignores the end of a stream whose token is no longer current, so
+                // the user stream, ended as the process ends, is not waited on and reconnected.
+                connectToken = Guid.Empty;
 
                 //非アクティブならリリースする
                 if (menuFlg)

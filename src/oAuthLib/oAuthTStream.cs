@@ -184,6 +184,7 @@ namespace oAuthLib
         public void WebResponseStream(HttpWebRequest webRequest)
         {
             StreamReader responseReader = null;
+            WebResponse response = null;
 
             Exception exError = null;
 
@@ -196,7 +197,8 @@ namespace oAuthLib
             try
             {
 
-                System.IO.Stream s = webRequest.GetResponse().GetResponseStream();
+                response = webRequest.GetResponse();
+                System.IO.Stream s = response.GetResponseStream();
                 responseReader = new StreamReader(s);
 
                 streamGet = true;
@@ -235,7 +237,7 @@ namespace oAuthLib
                     {
                         _stopData(token, err, exError);
                     }
-                    webRequest.GetResponse().GetResponseStream().Close();
+                    response.Close();
                     responseReader.Close();
                     responseReader = null;
                 }

@@ -802,6 +802,7 @@ namespace oAuthLib
         public void WebResponseStream(HttpWebRequest webRequest)
         {
             StreamReader responseReader = null;
+            WebResponse response = null;
 
             Exception ex = null;
             int Code = -1;
@@ -812,7 +813,8 @@ namespace oAuthLib
             Guid uniqKey = this.UniqKey;
             try
             {
-                Stream st = webRequest.GetResponse().GetResponseStream();
+                response = webRequest.GetResponse();
+                Stream st = response.GetResponseStream();
                 responseReader = new StreamReader(st);
 
                 streamGet = true;
@@ -852,7 +854,8 @@ namespace oAuthLib
                 try
                 {
                     // Only the reader started last reports its end, and a superseded reader exits
-                    // silently. The reported key is the UniqKey this reader started with.
+                    // silently. The reported key is the UniqKey this reader started with. Every
+                    // reader closes the response it got, so its connection is freed.
                     if (RKey == localKey)
                     {
                         streamGet = false;
@@ -861,10 +864,10 @@ namespace oAuthLib
                         {
                             OnDataOff(uniqKey, Code, ex);
                         }
-                        webRequest.GetResponse().GetResponseStream().Close();
-                        responseReader.Close();
-                        responseReader = null;
                     }
+                    response.Close();
+                    responseReader.Close();
+                    responseReader = null;
                 }
                 catch
                 {

@@ -69,6 +69,28 @@ namespace NorsaTec.Tests
         }
 
         [Fact]
+        public void TheUserStreamStillArrivesAfterThreeReconnects()
+        {
+            Ui.NewWorkDir();
+            using (Server server = Service.Start())
+            {
+                MainForm form = JobTests.Start();
+                System.IO.StringWriter requests = new System.IO.StringWriter();
+                server.Log = requests;
+                // each Ctrl+Q opens a new stream; a replaced one must free its connection, else the
+                // third request waits for one of the two a host allows
+                for (int i = 1; i <= 3; i++)
+                {
+                    Ui.Run(() => Ui.Call(form, "Form1_KeyDown", form, new KeyEventArgs(Keys.Control | Keys.Q)));
+                    Ui.Wait(() => Regex.Matches(requests.ToString(), "user\\.json").Count == i);
+                }
+                JobTests.Post(Service.BobToken, Service.BobSecret, "@alice after three reconnects");
+                Ui.Wait(() => Texts(form, "dataGridView1").Contains("@alice after three reconnects"));
+                Ui.Close(form);
+            }
+        }
+
+        [Fact]
         public void PostSendsTheTextAsAReplyAndWithADroppedPicture()
         {
             string dir = Ui.NewWorkDir();

@@ -25,8 +25,8 @@ namespace NorsaTec.Tests
         static void EnsureStarted()
         {
             if (marshal != null) return;
-            // Closed windows leave stream threads waiting to reconnect (the process would have
-            // ended): enough pool threads keep them from delaying the next test's loads.
+            // Each open stream holds a pool thread until its next line (a replaced one) or until
+            // its server stops: enough pool threads keep them from delaying the next loads.
             ThreadPool.SetMinThreads(100, 100);
             ManualResetEvent ready = new ManualResetEvent(false);
             Control created = null;
