@@ -195,7 +195,8 @@ namespace NorsaTec.Tests
                 string log = Path.Combine(dir, "log", "alice_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
                 Ui.Wait(() => File.Exists(log) && File.ReadAllText(log, Encoding.GetEncoding("sjis")).Contains("bob\tこんにちは @alice"));
                 Ui.Wait(() => File.Exists(Path.Combine(dir, "icon", "bob_bob_mini.png")));
-                Assert.Contains(server.Url(Server.Api) + "profile_images/bob_mini.png", Ui.Get<Hashtable>(form, "imageCash").Keys.Cast<string>());
+                // a lookup, not an enumeration: image loads still add to the table on other threads
+                Assert.True(Ui.Get<Hashtable>(form, "imageCash").ContainsKey(server.Url(Server.Api) + "profile_images/bob_mini.png"));
                 Ui.Close(form);
             }
         }
