@@ -815,7 +815,7 @@ namespace NorsaTec
                     int len = textBox1.SelectionLength;
                     textBox1.Text = textBox1.Text.Substring(0, start)
                                     + "\r\n" + textBox1.Text.Substring((start + len));
-                    textBox1.SelectionStart = start + 1;
+                    textBox1.SelectionStart = start + 2;
                 }
             }
             else if (e.KeyCode == Keys.Return && !e.Alt)

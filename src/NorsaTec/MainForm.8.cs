@@ -144,7 +144,23 @@ namespace NorsaTec
         {
             string url = "http://labo.example/checkver/";
             string postStr = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
-            string res = GetWebDataWithPost(url, Encoding.UTF8, postStr);
+            try
+            {
+                // The answer is the number of the newest version.
+                string res = GetWebDataWithPost(url, Encoding.UTF8, postStr);
+                if (new Version(res.Trim()) > new Version(postStr))
+                {
+                    MessageBox.Show("新しいバージョン(Ver." + res.Trim() + ")があります。");
+                }
+                else
+                {
+                    MessageBox.Show("最新バージョン(Ver." + postStr + ")です。");
+                }
+            }
+            catch
+            {
+                MessageBox.Show("取得に失敗しました。");
+            }
         }
         private void tabControl4_MouseDown(object sender, MouseEventArgs e)
         {

@@ -332,7 +332,10 @@ namespace NorsaTec
                         if (MainForm.listLoaded == false)
                         {
                             toolStripMenuItem1_Click(sender, e);
-                            break;
+                            if (MainForm.listLoaded == false)
+                            {
+                                break;
+                            }
                         }
 
                         listDrop.Enabled = true;

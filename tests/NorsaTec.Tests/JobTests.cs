@@ -51,8 +51,7 @@ namespace NorsaTec.Tests
                 t.textBox3.Text = term;
                 if (list != null)
                 {
-                    // the tab menu's list reload (st_listUpdate), then the list
-                    Ui.Call(t, "toolStripMenuItem1_Click", null, EventArgs.Empty);
+                    // choosing the kind loaded the lists
                     t.listDrop.SelectedItem = list;
                 }
                 Ui.Call(form, "button1_Click", Ui.Get(form, "button1"), EventArgs.Empty);
@@ -69,6 +68,18 @@ namespace NorsaTec.Tests
             using (Server server = Service.Start())
             {
                 MainForm form = Start(s => s.muteUserList = new[] { new muteInfo { userName = "zed", lastStatus = "hi", muteDate = DateTime.Now } });
+                // no lists loaded yet, as at a fresh start: the first choice of the list kind (here
+                // coming from the kind above it) loads them and makes the drop-down usable
+                MainForm.listLoaded = false;
+                Ui.Run(() =>
+                {
+                    Ui.Call(form, "AddTabToolStripMenuItem_Click", null, EventArgs.Empty);
+                    SearchTab t = (SearchTab)Ui.Get<TabControl>(form, "tabControl4").SelectedTab;
+                    t.comboBox2.SelectedIndex = 10;
+                    t.comboBox2.SelectedIndex = 11;
+                    Assert.True(t.listDrop.Enabled && t.autoReload.Enabled);
+                    Assert.Contains("@alice/friends", t.listDrop.Items.Cast<string>());
+                });
                 Service.Post(Service.AliceToken, Service.AliceSecret, "https://api.twitter.com/1.1/blocks/create.json", "screen_name=dave");
                 string[] expected = { "1001,1003,1006", "1002,1003,1006", "102,103", "102,103", "1001,1005", null, null, "701,703", "702", "104", "zed", "1001,1003,1004,1006" };
                 foreach (int kind in new[] { 0, 1, 2, 3, 4, 7, 8, 9, 10, 11 })
@@ -285,8 +296,14 @@ namespace NorsaTec.Tests
                 {
                     Ui.Call(form, "button5_Click", null, EventArgs.Empty);
                     Ui.Call(form, "button6_Click", null, EventArgs.Empty);
+                    // the stand-in's newest version is the running one (1.0.0.0), then a newer one
+                    Ui.Get<State>(server, "state").LatestVersion = "1.2.0.0";
+                    Ui.Call(form, "button5_Click", null, EventArgs.Empty);
+                    lock (oAuthLib.ServiceUrl.Map) oAuthLib.ServiceUrl.Map["http://labo.example/"] = "http://127.0.0.1:1/";
+                    Ui.Call(form, "button5_Click", null, EventArgs.Empty);
                 });
-                Assert.Equal(new[] { "現在サポートされていません" }, Ui.Messages.ToArray());
+                Assert.Equal(new[] { "最新バージョン(Ver.1.0.0.0)です。", "現在サポートされていません", "新しいバージョン(Ver.1.2.0.0)があります。", "取得に失敗しました。" },
+                    Ui.Messages.ToArray());
                 Ui.Close(form);
             }
         }
@@ -366,8 +383,9 @@ namespace NorsaTec.Tests
                     box.Text = "third";
                     box.SelectionStart = 5;
                     Key(form, Keys.Alt | Keys.Return);
-                    Assert.Equal("third\r\n", box.Text);
-                    box.Text = "third";
+                    // typing goes on after the line break
+                    box.SelectedText = "line";
+                    Assert.Equal("third\r\nline", box.Text);
                     Key(form, Keys.Return);
                     box.Text = "fourth";
                     Key(form, Keys.Alt | Keys.Down);
@@ -379,7 +397,7 @@ namespace NorsaTec.Tests
                     Key(form, Keys.Control | Keys.A);
                     Assert.Equal(9, box.SelectionLength);
                 });
-                Assert.Equal(new[] { 1, 0, 1, 1, 1 }, new[] { "first #tag", new string('x', 141), "second", "third", "fourth" }.Select(posted));
+                Assert.Equal(new[] { 1, 0, 1, 1, 1 }, new[] { "first #tag", new string('x', 141), "second", "third\r\nline", "fourth" }.Select(posted));
 
                 // Ctrl+D reloads home, Ctrl+Q reconnects the user stream, Ctrl+R reloads a search tab
                 SearchTab st2 = Search(form, 1, "books");
