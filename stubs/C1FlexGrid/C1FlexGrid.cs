@@ -292,6 +292,37 @@ namespace C1.Win.C1FlexGrid
                 e.Value = ((IFormattable)e.Value).ToString(column.Format, null);
                 e.FormattingApplied = true;
             }
+            else if (e.Value is string)
+            {
+                // Mono paints cell text with '&' as a mnemonic prefix; doubled, each shows as itself.
+                e.Value = ((string)e.Value).Replace("&", "&&");
+                e.FormattingApplied = true;
+            }
+        }
+
+        // Mono's DataGridView keeps the font it was made with in its default cell style: a font
+        // set later is given to the cells here, and rows fitted before are fitted to it.
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            DefaultCellStyle.Font = Font;
+            if (measuredLayout != null)
+                AutoSizeRows();
+        }
+
+        // A right-click on a data row opens the caller's row menu (MouseUp), so it does not also
+        // open a parent's context menu; elsewhere the request goes on as before.
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_CONTEXTMENU = 0x007B;
+            if (m.Msg == WM_CONTEXTMENU && ContextMenuStrip == null)
+            {
+                long position = m.LParam.ToInt64();
+                Point point = PointToClient(new Point((short)(position & 0xFFFF), (short)((position >> 16) & 0xFFFF)));
+                if (HitTest(point.X, point.Y).Row > 0)
+                    return;
+            }
+            base.WndProc(ref m);
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -405,9 +436,9 @@ namespace C1.Win.C1FlexGrid
             string text = formattable != null && !string.IsNullOrEmpty(settings.Format) ? formattable.ToString(settings.Format, null) : Convert.ToString(value);
             Font font = settings.Style.Font ?? Styles.Normal.Font ?? Font;
             if (!settings.Style.WordWrap && !Styles.Normal.WordWrap)
-                return TextRenderer.MeasureText(text, font).Height + 6;
+                return TextRenderer.MeasureText(text, font, Size.Empty, TextFormatFlags.NoPrefix).Height + 6;
             Size proposed = new Size(Math.Max(1, column.Width - 6), int.MaxValue);
-            return TextRenderer.MeasureText(text, font, proposed, TextFormatFlags.WordBreak).Height + 6;
+            return TextRenderer.MeasureText(text, font, proposed, TextFormatFlags.WordBreak | TextFormatFlags.NoPrefix).Height + 6;
         }
 
         // The errors a DataTable gives when it is read while another thread writes to it.

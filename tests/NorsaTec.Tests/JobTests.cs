@@ -1,10 +1,14 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
+using C1.Win.C1FlexGrid;
 using TwitterServer;
 using Xunit;
 
@@ -212,23 +216,60 @@ namespace NorsaTec.Tests
             }
         }
 
+        /// <summary>
+        /// The font and text of each Name and Status cell that a paint of the grid draws, the text
+        /// as Mono draws it: an '&' is taken as a mnemonic prefix, and only the character after it shows.
+        /// </summary>
+        static List<string[]> Painted(C1FlexGrid grid)
+        {
+            List<string[]> cells = new List<string[]>();
+            DataGridViewCellPaintingEventHandler paint = (s, e) =>
+            {
+                string column = e.ColumnIndex >= 0 ? grid.Columns[e.ColumnIndex].Name : null;
+                if (e.RowIndex >= 0 && (column == "Name" || column == "Status"))
+                    cells.Add(new[] { e.CellStyle.Font.Name + e.CellStyle.Font.Size, Regex.Replace(Convert.ToString(e.FormattedValue), "&(.?)", "$1") });
+            };
+            grid.CellPainting += paint;
+            using (Bitmap bmp = new Bitmap(grid.Width, grid.Height))
+                grid.DrawToBitmap(bmp, new Rectangle(Point.Empty, bmp.Size));
+            grid.CellPainting -= paint;
+            Assert.NotEmpty(cells);
+            return cells;
+        }
+
         [Fact]
-        public void FontSettingsApplyOnLeavingTheSettingsPage()
+        public void GridCellsShowTheTextAsItIsAndTheChosenFont()
         {
             Ui.NewWorkDir();
             using (Server server = Service.Start())
             {
                 MainForm form = Start();
+                TabControl tabs = Ui.Get<TabControl>(form, "tabControl4");
+                SearchTab st = Search(form, 1, "books");
+                // a status with '&' reaches Home, Mentions and the stream search
                 Ui.Run(() =>
                 {
-                    TabControl tabs = Ui.Get<TabControl>(form, "tabControl4");
-                    Ui.Call(form, "AddTabToolStripMenuItem_Click", null, EventArgs.Empty);
-                    SearchTab st = (SearchTab)tabs.SelectedTab;
+                    tabs.SelectedTab = Ui.Get<TabPage>(form, "tabPage5");
+                    Ui.Get<TextBox>(form, "textBox3").Text = "Jerry";
+                    Ui.Call(form, "button7_Click", null, EventArgs.Empty);
+                });
+                Ui.Wait(() => Ui.Get<oAuthLib.oAuthTStream>(form, "otw_s").Connectiong);
+                const string text = "@alice Tom & Jerry, salt && pepper";
+                Post(Service.BobToken, Service.BobSecret, text);
+                string[] grids = { "dataGridView1", "dataGridView2", "c1FlexGrid1" };
+                Func<string, C1FlexGrid> grid = name => Ui.Get<C1FlexGrid>(form, name);
+                // (and the grid has its row)
+                Ui.Wait(() => grids.All(g => ((DataTable)grid(g).DataSource).Select("StatusOrigin='" + text + "'").Length == 1
+                    && ((DataGridView)grid(g)).Rows.Count == ((DataTable)grid(g).DataSource).Rows.Count));
+                Ui.Run(() =>
+                {
+                    foreach (string g in grids)
+                        Assert.Contains(Painted(grid(g)), cell => cell[1].StartsWith(text));
+
                     Setting setting = Ui.Get<Setting>(form, "settingData");
                     string family = setting.fontFamily;
                     float size = setting.fontSize;
-                    Func<string, System.Drawing.Font> font = grid => Ui.Get<C1.Win.C1FlexGrid.C1FlexGrid>(form, grid).Font;
-                    System.Drawing.Font before = font("dataGridView1");
+                    Font before = grid("dataGridView1").Font;
                     foreach (string chosen in new[] { "IPAGothic", family })
                     {
                         tabs.SelectedTab = Ui.Get<TabPage>(form, "tabPage3");
@@ -238,18 +279,25 @@ namespace NorsaTec.Tests
                         setting.fontFamily = chosen;
                         setting.fontSize = chosen == family ? size : 12f;
                         tabs.SelectedTab = Ui.Get<TabPage>(form, "tabPage1");
-                        System.Drawing.Font expected = new System.Drawing.Font(chosen, setting.fontSize);
-                        foreach (System.Drawing.Font f in new[] { font("dataGridView1"), font("dataGridView2"), font("c1FlexGrid1"), st.dataGridView3.Font })
-                        {
-                            Assert.Equal(expected.Name + expected.Size, f.Name + f.Size);
-                        }
+                        Font expected = new Font(chosen, setting.fontSize);
+                        foreach (C1FlexGrid painted in grids.Select(grid).Concat(new[] { st.dataGridView3 }))
+                            Assert.All(Painted(painted), cell => Assert.Equal(expected.Name + expected.Size, cell[0]));
                         Assert.Equal(expected.Name, form.Font.Name);
                     }
                     tabs.SelectedTab = Ui.Get<TabPage>(form, "tabPage3");
                     Ui.Get<CheckBox>(form, "fontChangeCheck").Checked = false;
                     tabs.SelectedTab = Ui.Get<TabPage>(form, "tabPage1");
-                    Assert.Same(before, font("dataGridView1"));
-                    Assert.Same(before, font("c1FlexGrid1"));
+                    Assert.Same(before, grid("dataGridView1").Font);
+                    Assert.Same(before, grid("c1FlexGrid1").Font);
+                });
+                Ui.Close(form);
+
+                // a chosen font kept in the settings reaches the cells at the next start
+                form = Start(s => { s.FontChange = true; s.fontFamily = "IPAGothic"; s.fontSize = 12f; });
+                Ui.Run(() =>
+                {
+                    foreach (string g in grids.Take(2))
+                        Assert.All(Painted(grid(g)), cell => Assert.Equal("IPAGothic12", cell[0]));
                 });
                 Ui.Close(form);
             }
