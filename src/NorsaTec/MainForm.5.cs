@@ -762,6 +762,11 @@ namespace NorsaTec
                 curName = m.screen_name;
                 curToken = m.token;
                 curTokenSec = m.tokensecret;
+                // The first activation opens the user stream with these keys, as an account change does.
+                otw.ConsumerKey = consKey;
+                otw.ConsumerSecret = consSelect;
+                otw.Token = curToken;
+                otw.TokenSecret = curTokenSec;
                 if (settingData.memberCollection.Length > 1)
                 {
                     this.Text = string.Format(settingData.TitleBarDisp, "(" + curName + ")");
