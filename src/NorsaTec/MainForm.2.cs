@@ -118,7 +118,7 @@ namespace NorsaTec
         {
             try
             {
-                result = this.otw.oAuthWebRequestParams(oAuthLib.oAuthTwitter.Method.POST, "http://upload.twitter.com/1/statuses/update_with_media.json", parameters, media, "multipart/form-data");
+                result = this.otw.oAuthWebRequestParams(oAuthLib.oAuthTwitter.Method.POST, "https://upload.twitter.com/1/statuses/update_with_media.json", parameters, media, "multipart/form-data");
             }
             catch (Exception e)
             {

@@ -171,6 +171,8 @@ namespace oAuthLib
 
             }
 
+            // Set here and not by the reader, so that a stop made before the response arrives holds.
+            streamGet = true;
             webRequestDelegate web = new webRequestDelegate(WebResponseStream);
             // The response is read on a delegate thread so this call returns at once with an empty
             // string.
@@ -201,8 +203,6 @@ namespace oAuthLib
                 System.IO.Stream s = response.GetResponseStream();
                 responseReader = new StreamReader(s);
 
-                streamGet = true;
-
                 while (streamGet && token == this.UniqKey)
                 {
                     string line = responseReader.ReadLine();
@@ -212,9 +212,11 @@ namespace oAuthLib
                     if (line == null) break;
                     if (line != "")
                     {
-                        if (_updateData != null)
+                        // A copy, so that a handler removed on another thread meanwhile is not called as null.
+                        updateDataDelegate update = _updateData;
+                        if (update != null)
                         {
-                            _updateData(token, line);
+                            update(token, line);
                         }
                     }
                 }
@@ -226,6 +228,11 @@ namespace oAuthLib
             {
                 exError = ex;
                 err = 1;
+                // A refused request still holds a connection through its error response.
+                if (response == null && ex is WebException)
+                {
+                    response = ((WebException)ex).Response;
+                }
             }
             finally
             {
@@ -233,9 +240,10 @@ namespace oAuthLib
                 {
                     // Subscribers are told the stream ended before the response is closed; errors
                     // during cleanup are swallowed.
-                    if (_stopData != null)
+                    stopDelegate stop = _stopData;
+                    if (stop != null)
                     {
-                        _stopData(token, err, exError);
+                        stop(token, err, exError);
                     }
                     response.Close();
                     responseReader.Close();

@@ -59,7 +59,7 @@ namespace oAuthLib
         public int errCnt = 0;
 
         /// <summary>
-        /// True from the moment a stream response opens until the current reader ends or a stop is
+        /// True from the moment a stream is started until the current reader ends or a stop is
         /// requested.
         /// </summary>
         bool streamGet = false;
@@ -565,7 +565,7 @@ namespace oAuthLib
         }
         public string oAuthWebRequestParams(Method method, string url, Dictionary<string, string> parameters, Dictionary<string, byte[]> byte_parameters)
         {
-            return oAuthWebRequestParams(method, url, parameters, null, "application/x-www-form-urlencoded");
+            return oAuthWebRequestParams(method, url, parameters, byte_parameters, "application/x-www-form-urlencoded");
         }
         /// <summary>
         /// Keys are appended as given and only values are encoded. url must not already have a
@@ -651,21 +651,46 @@ namespace oAuthLib
             {
                 webRequest.ContentType = ContentType;
 
-                //POST the data.
-                requestWriter = new StreamWriter(webRequest.GetRequestStream());
-                try
+                if (ContentType == "multipart/form-data")
                 {
-                    // StreamWriter writes postData as UTF-8 without a byte order mark.
-                    requestWriter.Write(postData);
+                    // Each urlencoded field becomes a part of its own, a picture as its bytes.
+                    string boundary = Guid.NewGuid().ToString("N");
+                    webRequest.ContentType += "; boundary=" + boundary;
+                    MemoryStream body = new MemoryStream();
+                    foreach (string field in postData.Split('&'))
+                    {
+                        string[] pair = field.Split(new char[] { '=' }, 2);
+                        byte[] head = Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + HttpUtility.UrlDecode(pair[0]) + "\"\r\n\r\n");
+                        byte[] value = HttpUtility.UrlDecodeToBytes(pair.Length > 1 ? pair[1] : "");
+                        body.Write(head, 0, head.Length);
+                        body.Write(value, 0, value.Length);
+                        body.Write(Encoding.ASCII.GetBytes("\r\n"), 0, 2);
+                    }
+                    byte[] last = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
+                    body.Write(last, 0, last.Length);
+                    using (Stream requestStream = webRequest.GetRequestStream())
+                    {
+                        body.WriteTo(requestStream);
+                    }
                 }
-                catch
+                else
                 {
-                    throw;
-                }
-                finally
-                {
-                    requestWriter.Close();
-                    requestWriter = null;
+                    //POST the data.
+                    requestWriter = new StreamWriter(webRequest.GetRequestStream());
+                    try
+                    {
+                        // StreamWriter writes postData as UTF-8 without a byte order mark.
+                        requestWriter.Write(postData);
+                    }
+                    catch
+                    {
+                        throw;
+                    }
+                    finally
+                    {
+                        requestWriter.Close();
+                        requestWriter = null;
+                    }
                 }
             }
 
@@ -785,6 +810,8 @@ namespace oAuthLib
             // ReadWriteTimeout, which is left at its default.
             webRequest.Timeout = 30000;
 
+            // Set here and not by the reader, so that a stop made before the response arrives holds.
+            streamGet = true;
             webRequestDelegate d = this.WebResponseStream;
             // BeginInvoke runs WebResponseStream on a thread pool thread, so this method returns
             // before the connection is made.
@@ -817,7 +844,6 @@ namespace oAuthLib
                 Stream st = response.GetResponseStream();
                 responseReader = new StreamReader(st);
 
-                streamGet = true;
                 // The loop ends when a stop is requested, UniqKey changes, or a newer reader has
                 // started. A null line means the server closed the stream.
                 while (streamGet && uniqKey == this.UniqKey && RKey == localKey)
@@ -848,6 +874,11 @@ namespace oAuthLib
             {
                 ex = e;
                 Code = 1;
+                // A refused request still holds a connection through its error response.
+                if (response == null && e is WebException)
+                {
+                    response = ((WebException)e).Response;
+                }
             }
             finally
             {

@@ -20,7 +20,7 @@ namespace TwitterServer
             Console.WriteLine("  https://twitter.com/            -> {0}  (OAuth sign-in)", server.Url(Server.Web));
             Console.WriteLine("  https://userstream.twitter.com/ -> {0}", server.Url(Server.UserStream));
             Console.WriteLine("  https://stream.twitter.com/     -> {0}", server.Url(Server.Stream));
-            Console.WriteLine("  http://upload.twitter.com/      -> {0}", server.Url(Server.Upload));
+            Console.WriteLine("  https://upload.twitter.com/     -> {0}", server.Url(Server.Upload));
             Console.WriteLine("  http://shorturl.example/        -> {0}", server.Url(Server.ShortUrl));
             Console.WriteLine("  http://labo.example/            -> {0}", server.Url(Server.Labo));
             Console.WriteLine("  SMTP 127.0.0.1:{0}, POP 127.0.0.1:{1}", basePort + Server.Smtp, basePort + Server.Pop);

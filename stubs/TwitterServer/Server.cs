@@ -197,8 +197,11 @@ namespace TwitterServer
             if (req.HasEntityBody) req.InputStream.CopyTo(body);
             string type = req.ContentType ?? "";
             Match boundary = Regex.Match(type, "boundary=\"?([^\";]+)\"?");
-            // The upload host gets "multipart/form-data" with no boundary and a urlencoded body.
-            if (type.StartsWith("multipart/form-data") && boundary.Success) ParseMultipart(c, body.ToArray(), boundary.Groups[1].Value);
+            if (type.StartsWith("multipart/form-data"))
+            {
+                if (!boundary.Success) throw new ApiError(400, 44, "multipart/form-data needs a boundary.");
+                ParseMultipart(c, body.ToArray(), boundary.Groups[1].Value);
+            }
             else ParseForm(c, Encoding.UTF8.GetString(body.ToArray()));
             // The picture upload sends its OAuth parameters in the Authorization header.
             foreach (Match m in Regex.Matches(req.Headers["Authorization"] ?? "", "(oauth_\\w+)=\"([^\"]*)\""))

@@ -22,7 +22,7 @@ namespace NorsaTec.Tests
             server.Log = TextWriter.Null;
             server.Start();
             string[] hosts = { "https://api.twitter.com/", "https://twitter.com/", "https://userstream.twitter.com/",
-                "https://stream.twitter.com/", "http://upload.twitter.com/", "http://shorturl.example/", "http://labo.example/" };
+                "https://stream.twitter.com/", "https://upload.twitter.com/", "http://shorturl.example/", "http://labo.example/" };
             lock (oAuthLib.ServiceUrl.Map)
             {
                 for (int i = 0; i < hosts.Length; i++)

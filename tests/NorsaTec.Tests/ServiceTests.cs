@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -129,6 +131,46 @@ namespace NorsaTec.Tests
                 Ui.Wait(() => server.GetStatuses().Any(s => s.Text.StartsWith("with a picture")));
                 Assert.Equal(System.IO.File.ReadAllBytes(picture), server.GetMedia().Single());
                 Ui.Close(form);
+            }
+        }
+
+        [Fact]
+        public void PicturesReachTheUploadHostAsMultipartAndAsAForm()
+        {
+            Ui.NewWorkDir();
+            using (Server server = Service.Start())
+            {
+                Service.Write(Service.AliceSetting());
+                MainForm form = Ui.Start();
+                byte[] picture = { 0, 1, 2, 38, 61, 255, 13, 10 };
+                string result;
+                Assert.True(form.PostMedia(out result, new Dictionary<string, string> { { "status", "multipart & more" } },
+                    new Dictionary<string, byte[]> { { "media[]", picture } }), result);
+                Assert.Equal(picture, server.GetMedia().Single());
+                Assert.StartsWith("multipart & more ", server.GetStatuses().First().Text);
+
+                oAuthLib.oAuthTwitter client = new oAuthLib.oAuthTwitter { ConsumerKey = "key", ConsumerSecret = "secret", Token = Service.BobToken, TokenSecret = Service.BobSecret };
+                client.oAuthWebRequestParams(oAuthLib.oAuthTwitter.Method.POST, "https://upload.twitter.com/1/statuses/update_with_media.json",
+                    new Dictionary<string, string> { { "status", "as a form" } }, new Dictionary<string, byte[]> { { "media", picture } });
+                Assert.Equal(2, server.GetMedia().Count);
+                Ui.Close(form);
+            }
+        }
+
+        [Fact]
+        public void AStreamStoppedBeforeItsAnswerEnds()
+        {
+            using (Server server = Service.Start())
+            {
+                oAuthLib.oAuthTwitter client = new oAuthLib.oAuthTwitter { ConsumerKey = "key", ConsumerSecret = "secret", Token = Service.AliceToken, TokenSecret = Service.AliceSecret };
+                BlockingCollection<int> ends = new BlockingCollection<int>();
+                client.OnDataOff += (key, code, ex) => ends.Add(code);
+                int end;
+                client.startOAuthWebStream("https://userstream.twitter.com/1.1/user.json", "");
+                client.stopOAuthWebStream();
+                Assert.True(ends.TryTake(out end, 10000));
+                Assert.Equal(0, end);
+                Assert.False(client.Connecting);
             }
         }
 
