@@ -107,70 +107,86 @@ namespace SolreRex
             string strBoundary = (ar.AsyncState as MyParam).strBoundary;
             string text = (ar.AsyncState as MyParam).text;
 
-            // End the Asynchronous call to Write
-            System.IO.Stream newStream = wr.EndGetRequestStream(ar);
-
-
-            //Write the parameters
-            System.Text.Encoding encoding = System.Text.Encoding.ASCII;
-            byte[] boundary_bytes =
-                encoding.GetBytes("-----" + strBoundary + "\r\n");
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-
-            string cont_dis = "Content-Disposition: form-data; name=\"status\"\r\n\r\n";
-            boundary_bytes = encoding.GetBytes(cont_dis);
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-
-            // The status text is written as UTF-8; headers and delimiters are ASCII.
-            boundary_bytes = System.Text.Encoding.GetEncoding("UTF-8").
-                GetBytes(text + "\r\n");
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-
-
-            boundary_bytes = encoding.GetBytes("-----" + strBoundary + "\r\n");
-
-
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-            string cont_type = "Content-Type: application/octet-stream\r\n";
-            boundary_bytes = encoding.GetBytes(cont_type);
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-            cont_dis ="Content-Disposition: form-data; name=\"media[]\"; filename=\"media.jpg\"\r\n\r\n";
-            boundary_bytes = encoding.GetBytes(cont_dis);
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-
-            // File upload
-            System.IO.FileStream fileStream =
-                new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-
-            //400KB
-            int readUnit = 1024 * 400;
-            long totalRead = 0;
-            int readSize = 0;
-            // The buffer holds 1024 * 400 = 409600 bytes per read.
-            byte[] buffer = new byte[readUnit];
-            while ((readSize = fileStream.Read(buffer, 0, readUnit)) > 0)
+            System.IO.FileStream fileStream = null;
+            try
             {
-                totalRead += readSize;
-                newStream.Write(buffer, 0, readSize);
-                if (readSize < readUnit)
-                    break;
+                // End the Asynchronous call to Write
+                System.IO.Stream newStream = wr.EndGetRequestStream(ar);
+
+
+                //Write the parameters
+                System.Text.Encoding encoding = System.Text.Encoding.ASCII;
+                byte[] boundary_bytes =
+                    encoding.GetBytes("-----" + strBoundary + "\r\n");
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+
+                string cont_dis = "Content-Disposition: form-data; name=\"status\"\r\n\r\n";
+                boundary_bytes = encoding.GetBytes(cont_dis);
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+
+                // The status text is written as UTF-8; headers and delimiters are ASCII.
+                boundary_bytes = System.Text.Encoding.GetEncoding("UTF-8").
+                    GetBytes(text + "\r\n");
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+
+
+                boundary_bytes = encoding.GetBytes("-----" + strBoundary + "\r\n");
+
+
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+                string cont_type = "Content-Type: application/octet-stream\r\n";
+                boundary_bytes = encoding.GetBytes(cont_type);
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+                cont_dis ="Content-Disposition: form-data; name=\"media[]\"; filename=\"media.jpg\"\r\n\r\n";
+                boundary_bytes = encoding.GetBytes(cont_dis);
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+
+                // File upload
+                fileStream =
+                    new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read);
+
+                //400KB
+                int readUnit = 1024 * 400;
+                long totalRead = 0;
+                int readSize = 0;
+                // The buffer holds 1024 * 400 = 409600 bytes per read.
+                byte[] buffer = new byte[readUnit];
+                while ((readSize = fileStream.Read(buffer, 0, readUnit)) > 0)
+                {
+                    totalRead += readSize;
+                    newStream.Write(buffer, 0, readSize);
+                    if (readSize < readUnit)
+                        break;
+                }
+
+                fileStream.Close();
+                fileStream.Dispose();
+
+                boundary_bytes = encoding.GetBytes("\r\n-----" + strBoundary + "--" + "\r\n");
+                newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
+
+                //Close the Stream object to free up resources
+                newStream.Close();
+                newStream.Dispose();
+
+
+                // Async call
+                AsyncCallback ac_rd = new AsyncCallback(ReadCallBack);
+                // The request stream must be closed before the response is requested.
+                wr.BeginGetResponse(ac_rd, wr);
             }
-
-            fileStream.Close();
-            fileStream.Dispose();
-
-            boundary_bytes = encoding.GetBytes("\r\n-----" + strBoundary + "--" + "\r\n");
-            newStream.Write(boundary_bytes, 0, boundary_bytes.Length);
-
-            //Close the Stream object to free up resources
-            newStream.Close();
-            newStream.Dispose();
-
-
-            // Async call
-            AsyncCallback ac_rd = new AsyncCallback(ReadCallBack);
-            // The request stream must be closed before the response is requested.
-            wr.BeginGetResponse(ac_rd, wr);
+            catch (System.Exception ex)
+            {
+                // A request stream that could not be had or a picture that could not be read is
+                // reported like a failed response; the file is closed and the request, with its
+                // stream, aborted.
+                if (fileStream != null) fileStream.Dispose();
+                wr.Abort();
+                sc.Post(new System.Threading.SendOrPostCallback(state =>
+                {
+                    OnTwitterImageUploadResult(new TwitterImageUploadArgs(ex.Message));
+                }), null);
+            }
         }
 
         public void ReadCallBack(IAsyncResult ar)
