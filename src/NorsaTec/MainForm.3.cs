@@ -25,22 +25,25 @@ namespace NorsaTec
         {
             int token = type;
             // Tab requests are keyed per tab, so the same kind of request from different tabs gets
-            // different keys. For example, type 9 on tabIndex 3 gives key 12. The key space can
-            // collide, though: type 10 on tabIndex 2 also gives 12.
-            if (token >= 9) token += curst.tabIndex;
+            // different keys. For example, type 9 on tabIndex 3 gives key 309 and type 10 on
+            // tabIndex 2 gives 210.
+            if (token >= 9) token += curst.tabIndex * 100;
             // A request with the same key is already queued or running, so this duplicate is
-            // dropped rather than queued again.
-            if (tokenDic.ContainsKey(token)) return;
+            // dropped rather than queued again. The check and the entry are made under one lock.
+            lock (tokenDic.SyncRoot)
+            {
+                if (tokenDic.ContainsKey(token)) return;
+                tokenDic.Add(token, null);
+            }
+            // Set once this request holds accessFlg; only then does the finally clear it.
+            bool owner = false;
             try
             {
-                // The entry is registered inside the try so that the finally block always removes
-                // it, even on an early return.
-                tokenDic.Add(token, null);
                 if (tokenDic.Count == 1) statusMessage2("");
                 // A waiting request gives up after about 40 seconds. It polls every 150 ms, which
                 // is roughly 266 checks.
                 DateTime tm = DateTime.Now.AddSeconds(40);
-                while (accessFlg && !breakFlg)
+                while (!breakFlg && !(owner = takeAccessFlg()))
                 {
                     // The number shown counts the other requests; this one is excluded.
                     statusMessage2("(Wait:" + (tokenDic.Count - 1) + ")");
@@ -52,9 +55,6 @@ namespace NorsaTec
                     }
                 }
                 if (tokenDic.Count == 1) statusMessage2(""); else statusMessage2("(Wait:" + (tokenDic.Count - 1) + ")");
-                // This check and the set are not atomic. Two waiters that wake together can both
-                // pass and run at the same time.
-                accessFlg = true;
                 if (breakFlg)
                 {
                     return;
@@ -219,9 +219,7 @@ namespace NorsaTec
                                 // string added below.
                                 sUrl = string.Format("https://api.twitter.com/1.1/lists/statuses.json", pUserName, pListName);
                                 condition = condition.Replace("count=", "per_page=");
-                                // With t.co expansion on, this assignment drops the count/per_page
-                                // built above, so the list request carries no page size.
-                                if (settingData.chgTcoMode) condition = "?include_entities=t";
+                                if (settingData.chgTcoMode) condition += "&include_entities=t";
                                 condition += string.Format("&slug={0}&owner_screen_name={1}", pListName, pUserName);
                                 curst.lastSearchType = 11;
                                 curst.autoLine = true;
@@ -777,9 +775,8 @@ namespace NorsaTec
                             {
                                 cli = getStringValue(s, "source");
                                 dr["Client"] = cli;
-                                // User objects carry protected at the top level, so s["user"]
-                                // throws here and IsPrivate stays unset.
-                                dr["IsPrivate"] = bool.Parse(getStringValue(s["user"], "protected"));
+                                // User objects carry protected at the top level.
+                                dr["IsPrivate"] = bool.Parse(getStringValue(s, "protected"));
                             }
                             catch { }
                             dr["ScreenName"] = (string)s["screen_name"];
@@ -1005,10 +1002,24 @@ namespace NorsaTec
             }
             finally
             {
-                // Both the lock and this request's key are released on every exit path, including
-                // the waiting timeout.
-                accessFlg = false;
+                // This request's key is released on every exit path, including the waiting timeout;
+                // the lock only by the request that holds it.
+                if (owner) accessFlg = false;
                 if (tokenDic.ContainsKey(token)) tokenDic.Remove(token);
+            }
+        }
+
+        /// <summary>
+        /// Sets accessFlg when it is free, in one step, so that two waiters cannot both take it.
+        /// True when the caller now holds it.
+        /// </summary>
+        private bool takeAccessFlg()
+        {
+            lock (accessLock)
+            {
+                if (accessFlg) return false;
+                accessFlg = true;
+                return true;
             }
         }
     }

@@ -296,8 +296,8 @@ namespace NorsaTec
                     sc.Credentials = new NetworkCredential(settingData.smtpUser, settingData.smtpPass);
                 }
 
-                //SMTPに接続するとき, 暗号化通信をおこなわない
-                sc.EnableSsl = false;
+                //SMTP認証を使うときだけ暗号化通信(STARTTLS)をおこなう: パスワードを平文で送らない
+                sc.EnableSsl = settingData.useSmtpAuth;
 
                 //SMTPの接続のタイムアウト時間をミリ秒で取得または設定
                 //100秒
@@ -393,7 +393,10 @@ namespace NorsaTec
 
             if (settingData.logWrite && File.Exists(fileName))
             {
-                return Image.FromFile(fileName);
+                // Kept like a downloaded icon, so the file is not opened again for every row.
+                Image fromFile = Image.FromFile(fileName);
+                if (settingData.useCash) imageCash[baseImageUrl] = fromFile;
+                return fromFile;
             }
 
             // The lookups in the tables use the original URL p, not the rewritten one, and the URL
@@ -415,9 +418,12 @@ namespace NorsaTec
             {
                 // If the download or decode fails, null is returned and nothing is cached or
                 // saved.
-                Stream ms = wc.OpenRead(ServiceUrl.Replace(baseImageUrl));
-                img = new Bitmap(ms);
-                ms.Close();
+                // A copy, since a Bitmap still reads the stream it was made from.
+                using (Stream ms = wc.OpenRead(ServiceUrl.Replace(baseImageUrl)))
+                using (Bitmap downloaded = new Bitmap(ms))
+                {
+                    img = new Bitmap(downloaded);
+                }
 
                 // Any icon taller than the target is scaled to a square of iwidth by iwidth, for
                 // example 48x48 to 24x24. Smaller icons keep their size.
@@ -439,6 +445,10 @@ namespace NorsaTec
             }
             catch
             {
+            }
+            finally
+            {
+                wc.Dispose();
             }
             return img;
         }
@@ -611,6 +621,8 @@ namespace NorsaTec
             sendData = string.Concat("status=", sendData);
 
             //リプライの場合
+            // Kept, so that a reply chosen while this post runs is not cleared below.
+            string postReplyId = replyId;
             if (replyName.Length != 0 && replyId.Length != 0 && status.Contains("@" + replyName))
             {
                 sendData = sendData + "&in_reply_to_status_id=" + replyId;
@@ -647,9 +659,12 @@ namespace NorsaTec
             }
 
             // Reply state is cleared only on success, so a failed post keeps its reply link for
-            // the next try.
-            replyName = string.Empty;
-            replyId = string.Empty;
+            // the next try, and only if no other reply was chosen meanwhile.
+            if (replyId == postReplyId)
+            {
+                replyName = string.Empty;
+                replyId = string.Empty;
+            }
 
             return true;
         }
@@ -1246,8 +1261,8 @@ namespace NorsaTec
                 foreach (DataRow dr1 in dra)
                 {
                     // The pattern matches http or https followed by printable ASCII, stopping at
-                    // spaces, parentheses, quotes and angle brackets.
-                    Regex re = new Regex("(http|https):([^\\x00-\\x20()\"<>\\x7F-\\xFF])*");
+                    // spaces, parentheses, quotes, angle brackets and anything past ASCII.
+                    Regex re = new Regex("(http|https):([^\\x00-\\x20()\"<>\\x7F-\\uFFFF])*");
 
                     MatchCollection mc = re.Matches(dr1["Status"].ToString());
                     try

@@ -19,13 +19,14 @@ namespace NorsaTec
     {
         private void reloadImage(DataTable dt)
         {
+            bool owner = false;
             try
             {
                 // The method waits up to 60 seconds for another loader to release accessFlg,
                 // checking every 100 ms. If the wait times out or breakFlg is set, it gives up
                 // without loading anything.
                 DateTime tLimit = System.DateTime.Now.AddSeconds(60);
-                while (this.accessFlg && !this.breakFlg)
+                while (!this.breakFlg && !(owner = this.takeAccessFlg()))
                 {
                     Thread.Sleep(100);
                     if (tLimit < System.DateTime.Now)
@@ -37,9 +38,8 @@ namespace NorsaTec
                 {
                     return;
                 }
-                // The flag is set by a plain check followed by a write, with no lock. The finally
-                // clears it on every exit after the try is entered, including the early returns.
-                this.accessFlg = true;
+                // The flag was taken by takeAccessFlg; the finally clears it only when this call
+                // holds it, not after a timed-out wait.
                 foreach (DataRow dr in dt.Rows)
                 {
                     // Only rows with no image yet are fetched, so calling this again only fills in
@@ -53,27 +53,26 @@ namespace NorsaTec
             catch { }
             finally
             {
-                this.accessFlg = false;
+                if (owner) this.accessFlg = false;
             }
         }
 
         /// <summary>
-        /// Every character outside unreservedChars becomes %XX from its UTF-16 code unit. For
-        /// example, a space becomes "%20". Characters above 0xFF give more than two hex digits and
-        /// are not converted to UTF-8 first.
+        /// Every UTF-8 byte outside unreservedChars becomes %XX. For example, a space becomes
+        /// "%20" and "あ" becomes "%E3%81%82".
         /// </summary>
         private string UrlEncode(string value)
         {
             StringBuilder result = new StringBuilder();
-            foreach (char symbol in value)
+            foreach (byte symbol in Encoding.UTF8.GetBytes(value))
             {
-                if (unreservedChars.IndexOf(symbol) != -1)
+                if (unreservedChars.IndexOf((char)symbol) != -1)
                 {
-                    result.Append(symbol);
+                    result.Append((char)symbol);
                 }
                 else
                 {
-                    result.Append("%" + string.Format("{0:X2}", (int)symbol));
+                    result.Append("%" + string.Format("{0:X2}", symbol));
                 }
             }
             return result.ToString();
@@ -844,8 +843,8 @@ namespace NorsaTec
             dataGridChangeDelegate dcgt = new dataGridChangeDelegate(gridUpdate);
             try
             {
-                // Only the grid is passed, while the delegate's target takes two arguments.
-                this.Invoke(dcgt, new object[] { targetGrd });
+                // The grid is bound again to the table it already shows.
+                this.Invoke(dcgt, new object[] { targetGrd, (DataTable)targetGrd.DataSource });
             }
             catch
             {

@@ -526,6 +526,8 @@ namespace NorsaTec
 
                         followItem = new ToolStripMenuItem();
                         followItem.Text = "フォロー情報取得中...";
+                        // Only another user's status gets the follow check that fills this item.
+                        followItem.Available = curName != tmpName;
                         cmenu.Items.Add(followItem);
 
                         // Clearing the selection first and then selecting the whole clicked row
@@ -714,8 +716,8 @@ namespace NorsaTec
             string tmp = tmpLine[tmpLineNo, "Status"].ToString();
 
             // Matches http/https links up to the first control, space, bracket, quote, angle
-            // bracket or character from 0x7F to 0xFF.
-            var regex = new Regex(@"(http|https):([^\x00-\x20()""<>\x7F-\xFF])*");
+            // bracket or character from 0x7F on.
+            var regex = new Regex(@"(http|https):([^\x00-\x20()""<>\x7F-\uFFFF])*");
             MatchCollection ms = regex.Matches(tmp);
 
             try

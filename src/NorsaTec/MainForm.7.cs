@@ -80,7 +80,7 @@ namespace NorsaTec
                 param = "?" + param;
             }
 
-            return getWebTwitterNotSync(tab, oAuthTwitter.Method.POST, url + param, param);
+            return getWebTwitterNotSync(tab, oAuthTwitter.Method.POST, url, param);
         }
 
         /// <summary>
@@ -167,7 +167,8 @@ namespace NorsaTec
             {
                 try
                 {
-                    webStream = otw.oAuthWebRequest(meth, url + param, param);
+                    // oAuthWebRequest itself puts the parameters of a POST on the URL.
+                    webStream = otw.oAuthWebRequest(meth, url, param);
                     ret = true;
                 }
                 catch
@@ -200,7 +201,7 @@ namespace NorsaTec
                 param = "?" + param;
             }
 
-            return getWebTwitter(oAuthTwitter.Method.POST, url + param, param);
+            return getWebTwitter(oAuthTwitter.Method.POST, url, param);
         }
 
         /// <summary>
@@ -1119,6 +1120,8 @@ namespace NorsaTec
                 {
                     locationUrl = nowUrl;
                 }
+                // Only the header is needed; closing frees the connection for the next step.
+                res.Close();
 
                 if (nowUrl == locationUrl || locationUrl.Length > 30)//戻り値が変わらなかった＝最終地点
                 {

@@ -205,6 +205,7 @@ namespace NorsaTec
                 settingData.fontFamily = fd.Font.FontFamily.Name;
                 settingData.fontSize = fd.Font.Size;
             }
+            fd.Dispose();
         }
 
         private void fontChangeCheck_CheckedChanged(object sender, EventArgs e)
@@ -373,6 +374,7 @@ namespace NorsaTec
 
         private void uploadPicture_DoubleClick(object sender, EventArgs e)
         {
+            if (uploadPicture.Image != null) uploadPicture.Image.Dispose();
             uploadPicture.Image = null;
             uploadPicture.Visible = false;
         }
@@ -402,6 +404,7 @@ namespace NorsaTec
                 if (filePath.Length > 0)
                 {
                     Image img = Image.FromFile(filePath[0]);
+                    if (uploadPicture.Image != null) uploadPicture.Image.Dispose();
                     uploadPicture.Image = img;
                     uploadPicture.Visible = true;
                     uploadPicture.BringToFront();

@@ -195,6 +195,7 @@ namespace NorsaTec
             rect = this.GetTabCloseButtonRect(this.tabIndex);
             ControlPaint.DrawCaptionButton(g, rect, CaptionButton.Close, ButtonState.Flat);
 
+            g.Dispose();
             g = null;
             drawed = true;
         }

@@ -65,7 +65,6 @@ namespace NorsaTec.Tests
             {
                 Setting s = MailSetting(server);
                 s.useMailSendMentions = true;
-                s.useSmtpAuth = true;
                 s.usePopBeforeSmtp = true;
                 s.popServer = "127.0.0.1";
                 s.popServerPort = server.BasePort + Server.Pop;
@@ -87,6 +86,27 @@ namespace NorsaTec.Tests
                 Assert.Equal("norsatec@example.com", mail.From);
                 Assert.Equal("alice@example.com", mail.To);
                 Assert.Contains(server.GetPopLogins(), l => l.UserName == "alice-mail" && l.Time > posted && l.Time < mail.Time);
+                Ui.Close(form);
+            }
+        }
+
+        [Fact]
+        public void SmtpAuthSendsNothingToAServerWithoutEncryption()
+        {
+            Ui.NewWorkDir();
+            using (Server server = Service.Start())
+            {
+                Setting s = MailSetting(server);
+                s.useMailSendMentions = true;
+                s.useSmtpAuth = true;
+                s.smtpUser = "alice-mail";
+                s.smtpPass = "pw";
+                MainForm form = Start(server, s);
+
+                BobPosts("@alice not by plain mail");
+                // the failed send turns mail off
+                Ui.Wait(() => !Ui.Get<CheckBox>(form, "useMnMail").Checked);
+                Assert.Empty(server.GetMail());
                 Ui.Close(form);
             }
         }

@@ -69,6 +69,12 @@ namespace NorsaTec.Tests
                 Ui.Wait(() => Ui.Get<ListBox>(tab, "list").Items.Contains("@alice: from the plugin #diy"));
                 Assert.Equal("投稿しました", Ui.Run(() => Ui.Get<Label>(tab, "info").Text));
 
+                // a post the plugin makes through the host's own callback carries its text once
+                IWNTwitTab.PostTwitterDelegate post = (IWNTwitTab.PostTwitterDelegate)typeof(IWNTwitTab)
+                    .GetField("PostTwitter", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tab);
+                post(tab, "https://api.twitter.com/1.1/statuses/update.json", "status=plugin%20itself");
+                Assert.Equal("plugin itself", server.GetStatuses().First().Text);
+
                 // the tab's own close button, the tab menu's close and unload all dispose it
                 Ui.Run(() => tab.Controls.Cast<Control>().SelectMany(c => c.Controls.OfType<Button>()).Single(b => b.Text == "閉じる").PerformClick());
                 Assert.True(tab.IsDisposed);

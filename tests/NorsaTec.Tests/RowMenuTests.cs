@@ -180,15 +180,18 @@ namespace NorsaTec.Tests
             setting.chgTcoMode = false;
             Run(setting, (server, form, home) =>
             {
-                string shortUrl = new System.Net.WebClient().UploadString(server.Url(Server.ShortUrl) + "x/getsurl.php", "url=http://example.com/a/long/way/to/the/shed");
-                Service.Post(Service.BobToken, Service.BobSecret, "https://api.twitter.com/1.1/statuses/update.json", "status=" + Uri.EscapeDataString("shed plans " + shortUrl));
+                // three links: a host allows two connections, so each answer must be closed
+                string[] longUrls = { "http://example.com/a/long/way/to/the/shed", "http://example.com/a/long/way/to/the/barn", "http://example.com/a/long/way/to/the/pond" };
+                string[] shortUrls = longUrls.Select(u => new System.Net.WebClient().UploadString(server.Url(Server.ShortUrl) + "x/getsurl.php", "url=" + u)).ToArray();
+                Service.Post(Service.BobToken, Service.BobSecret, "https://api.twitter.com/1.1/statuses/update.json",
+                    "status=" + Uri.EscapeDataString("shed plans " + string.Join(" ", shortUrls)));
                 long id = server.GetStatuses()[0].Id;
                 Ui.Wait(() => Row(home, id) > 0);
                 Ui.Run(() =>
                 {
-                    Assert.StartsWith("shed plans " + shortUrl, home.Rows[Row(home, id)]["Status"].ToString());
+                    Assert.StartsWith("shed plans " + shortUrls[0], home.Rows[Row(home, id)]["Status"].ToString());
                     Click(Menu(form, home, id), "URLを展開する");
-                    Assert.StartsWith("shed plans http://example.com/a/long/way/to/the/shed", home.Rows[Row(home, id)]["Status"].ToString());
+                    Assert.StartsWith("shed plans " + string.Join(" ", longUrls), home.Rows[Row(home, id)]["Status"].ToString());
                 });
             });
         }
