@@ -528,6 +528,7 @@ namespace NorsaTec
                         followItem.Text = "フォロー情報取得中...";
                         // Only another user's status gets the follow check that fills this item.
                         followItem.Available = curName != tmpName;
+                        tss8.Available = followItem.Available;
                         cmenu.Items.Add(followItem);
 
                         // Clearing the selection first and then selecting the whole clicked row
