@@ -418,12 +418,14 @@ namespace NorsaTec
             {
                 // If the download or decode fails, null is returned and nothing is cached or
                 // saved.
-                // A copy, since a Bitmap still reads the stream it was made from.
+                // Read into memory, since a Bitmap keeps reading the stream it was made from.
+                MemoryStream copy = new MemoryStream();
                 using (Stream ms = wc.OpenRead(ServiceUrl.Replace(baseImageUrl)))
-                using (Bitmap downloaded = new Bitmap(ms))
                 {
-                    img = new Bitmap(downloaded);
+                    ms.CopyTo(copy);
                 }
+                copy.Position = 0;
+                img = new Bitmap(copy);
 
                 // Any icon taller than the target is scaled to a square of iwidth by iwidth, for
                 // example 48x48 to 24x24. Smaller icons keep their size.

@@ -43,6 +43,9 @@ namespace oAuthLib
         public int type;
 
         private Boolean streamGet;
+        // Set by a stop and cleared by a start, so that a reader whose response opens after a stop
+        // does not run.
+        private Boolean stopRequested;
         public Guid uniqueId = Guid.Empty;
         public NorsaTec.SearchTab targetTab;
         public string searchTerm = string.Empty;
@@ -66,6 +69,7 @@ namespace oAuthLib
         public void stopOAuthWebStream()
         {
             streamGet = false;
+            stopRequested = true;
         }
 
         public string startOAuthWebStream(
@@ -171,8 +175,7 @@ namespace oAuthLib
 
             }
 
-            // Set here and not by the reader, so that a stop made before the response arrives holds.
-            streamGet = true;
+            stopRequested = false;
             webRequestDelegate web = new webRequestDelegate(WebResponseStream);
             // The response is read on a delegate thread so this call returns at once with an empty
             // string.
@@ -202,6 +205,9 @@ namespace oAuthLib
                 response = webRequest.GetResponse();
                 System.IO.Stream s = response.GetResponseStream();
                 responseReader = new StreamReader(s);
+
+                // A stop made while the response was awaited holds.
+                streamGet = !stopRequested;
 
                 while (streamGet && token == this.UniqKey)
                 {

@@ -59,10 +59,15 @@ namespace oAuthLib
         public int errCnt = 0;
 
         /// <summary>
-        /// True from the moment a stream is started until the current reader ends or a stop is
+        /// True from the moment a stream response opens until the current reader ends or a stop is
         /// requested.
         /// </summary>
         bool streamGet = false;
+        /// <summary>
+        /// Set by a stop and cleared by a start, so that a reader whose response opens after a stop
+        /// does not run.
+        /// </summary>
+        bool stopRequested = false;
         #endregion
 
         #region Event
@@ -743,6 +748,7 @@ namespace oAuthLib
             // The reader checks this flag only between lines, so it stops after the next line
             // arrives or the read fails.
             streamGet = false;
+            stopRequested = true;
             errCnt = 0;
         }
 
@@ -810,8 +816,7 @@ namespace oAuthLib
             // ReadWriteTimeout, which is left at its default.
             webRequest.Timeout = 30000;
 
-            // Set here and not by the reader, so that a stop made before the response arrives holds.
-            streamGet = true;
+            stopRequested = false;
             webRequestDelegate d = this.WebResponseStream;
             // BeginInvoke runs WebResponseStream on a thread pool thread, so this method returns
             // before the connection is made.
@@ -844,6 +849,8 @@ namespace oAuthLib
                 Stream st = response.GetResponseStream();
                 responseReader = new StreamReader(st);
 
+                // A stop made while the response was awaited holds.
+                streamGet = !stopRequested;
                 // The loop ends when a stop is requested, UniqKey changes, or a newer reader has
                 // started. A null line means the server closed the stream.
                 while (streamGet && uniqKey == this.UniqKey && RKey == localKey)
