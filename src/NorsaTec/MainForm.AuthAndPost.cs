@@ -15,7 +15,7 @@ namespace NorsaTec
         private void button2_Click(object sender, EventArgs e)
         {
             otw.ConsumerKey = consKey;
-            otw.ConsumerSecret = consSelect;
+            otw.ConsumerSecret = consSecret;
             otw.Token = string.Empty;
             otw.TokenSecret = string.Empty;
             string URL = string.Empty;
@@ -253,9 +253,9 @@ namespace NorsaTec
                             {
                                 // For index 0 the "@" is stripped before comparing, so "@abc" and
                                 // "abc" count as the same term.
-                                if ((st.comboBox2.SelectedIndex == 0 && st.lastSearchType == 1 && st.textBox3.Text.Replace("@", string.Empty).Equals(st.lastSTeam)) ||
-                                    (st.comboBox2.SelectedIndex == 1 && st.lastSearchType == 2 && st.textBox3.Text.Equals(st.lastSTeam)) ||
-                                    (st.comboBox2.SelectedIndex == 11 && st.lastSearchType == 11 && st.lastSTeam2.Equals(st.lastSTeam)))
+                                if ((st.comboBox2.SelectedIndex == 0 && st.lastSearchType == 1 && st.textBox3.Text.Replace("@", string.Empty).Equals(st.lastSearchTerm)) ||
+                                    (st.comboBox2.SelectedIndex == 1 && st.lastSearchType == 2 && st.textBox3.Text.Equals(st.lastSearchTerm)) ||
+                                    (st.comboBox2.SelectedIndex == 11 && st.lastSearchType == 11 && st.lastListName.Equals(st.lastSearchTerm)))
                                 {
                                     resetAuto = false;
                                 }

@@ -550,7 +550,7 @@ namespace NorsaTec
                                 return;
                             case 11:
                                 curst.Text = curst.listDrop.Text;
-                                curst.lastSTeam = curst.listDrop.Text;
+                                curst.lastSearchTerm = curst.listDrop.Text;
                                 break;
                             default:
                                 curst.Text = curst.comboBox2.Text;
@@ -732,7 +732,7 @@ namespace NorsaTec
                 }
             }
             consKey = settingData.ConsumarKey.Length > 0 ? settingData.ConsumarKey : defConsKey;
-            consSelect = settingData.ConsumarSecret.Length > 0 ? settingData.ConsumarSecret : defConsSelect;
+            consSecret = settingData.ConsumarSecret.Length > 0 ? settingData.ConsumarSecret : defConsSecret;
             this.Text = string.Format(settingData.TitleBarDisp, string.Empty);
             verLabel.Text = "Ver." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             foreach (C1FlexGrid grid in new C1FlexGrid[] { dataGridView1, dataGridView2, c1FlexGrid1 })
@@ -763,7 +763,7 @@ namespace NorsaTec
                 curTokenSec = m.tokensecret;
                 // The first activation opens the user stream with these keys, as an account change does.
                 otw.ConsumerKey = consKey;
-                otw.ConsumerSecret = consSelect;
+                otw.ConsumerSecret = consSecret;
                 otw.Token = curToken;
                 otw.TokenSecret = curTokenSec;
                 if (settingData.memberCollection.Length > 1)

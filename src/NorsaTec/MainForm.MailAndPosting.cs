@@ -631,7 +631,7 @@ namespace NorsaTec
             }
 
             otw.ConsumerKey = consKey;
-            otw.ConsumerSecret = consSelect;
+            otw.ConsumerSecret = consSecret;
             otw.Token = curToken;
             otw.TokenSecret = curTokenSec;
 
@@ -864,7 +864,7 @@ namespace NorsaTec
             {
                 toolStripStatusLabel2.Text = string.Empty;
                 otw.ConsumerKey = consKey;
-                otw.ConsumerSecret = consSelect;
+                otw.ConsumerSecret = consSecret;
                 otw.Token = curToken;
                 otw.TokenSecret = curTokenSec;
 
@@ -1027,7 +1027,7 @@ namespace NorsaTec
                     getTline(1);
 
                     otw.ConsumerKey = consKey;
-                    otw.ConsumerSecret = consSelect;
+                    otw.ConsumerSecret = consSecret;
                     otw.Token = curToken;
                     otw.TokenSecret = curTokenSec;
 
@@ -1164,7 +1164,7 @@ namespace NorsaTec
             }
 
             //フォント
-            if (this.CurrentSetting)
+            if (this.settingTabShown)
             {
                 if (backFontChg != settingData.FontChange ||
                     backFontName != settingData.fontFamily ||
@@ -1222,7 +1222,7 @@ namespace NorsaTec
 
             // This is set last so that the next switch knows whether it is leaving the settings
             // tab.
-            CurrentSetting = (tabControl4.SelectedTab == tabPage3);
+            settingTabShown = (tabControl4.SelectedTab == tabPage3);
         }
 
         private void imageReload()

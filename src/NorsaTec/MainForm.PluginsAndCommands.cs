@@ -155,7 +155,7 @@ namespace NorsaTec
         {
             //値セット
             otw.ConsumerKey = consKey;
-            otw.ConsumerSecret = consSelect;
+            otw.ConsumerSecret = consSecret;
             otw.Token = curToken;
             otw.TokenSecret = curTokenSec;
 
@@ -238,7 +238,7 @@ namespace NorsaTec
                 {
                     if (newMinVal != null)
                     {
-                        st.moreReadFunc1 = "max_id=" + newMinVal.ToString();
+                        st.moreReadParam = "max_id=" + newMinVal.ToString();
                     }
                 }
                 else
@@ -257,16 +257,16 @@ namespace NorsaTec
                         case 12://retweets_of_me
                             if (newMinVal != null)
                             {
-                                st.moreReadFunc1 = "max_id=" + newMinVal.ToString();
+                                st.moreReadParam = "max_id=" + newMinVal.ToString();
                             }
                             break;
                         case 3://search
                         case 10://search
-                            st.moreReadFunc1 = "page=" + st.lastSearchPage.ToString();
+                            st.moreReadParam = "page=" + st.lastSearchPage.ToString();
                             break;
                         case 4://ユーザー一覧
                         case 7://ユーザー一覧
-                            st.moreReadFunc1 = "cursor=" + st.moreCursor;
+                            st.moreReadParam = "cursor=" + st.moreCursor;
                             break;
                     }
                 }
@@ -285,7 +285,7 @@ namespace NorsaTec
 
                 if (newMinVal != null)
                 {
-                    stab.moreReadFunc1 = "max_id=" + newMinVal.ToString();
+                    stab.moreReadParam = "max_id=" + newMinVal.ToString();
                 }
 
                 if (tabControl4.SelectedTab == tabPage1)
@@ -397,7 +397,7 @@ namespace NorsaTec
                 }
             }
 
-            updateDataDelegate ud = new updateDataDelegate(addMenu);
+            updateDataDelegate ud = new updateDataDelegate(setFollowItem);
             int sts = fb?0:1 ;
             if (flw)
             {
@@ -414,10 +414,10 @@ namespace NorsaTec
         }
 
         /// <summary>
-        /// フォロー状態に応じ、メニュー項目追加
+        /// フォロー状態に応じ、フォローのメニュー項目を設定
         /// </summary>
-        /// <param name="type">追加するメニュー</param>
-        private void addMenu(int type)
+        /// <param name="type">フォロー状態</param>
+        private void setFollowItem(int type)
         {
             if (tmpStrip == null || !tmpStrip.Tag.Equals(0))
             {
@@ -428,19 +428,19 @@ namespace NorsaTec
             tmpStrip.Tag = 1;
             if (type == 0 || type == 2)
             {
-                tmpFollow = true;
+                isFollowing = true;
                 followItem.Text = "フォロー解除する";
                 if(type == 2)
                 {
                     followItem.Text += "*";
                 }
-                followItem.Click += new EventHandler(newItem_Click);
+                followItem.Click += new EventHandler(followItem_Click);
             }
             else
             {
-                tmpFollow = false;
+                isFollowing = false;
                 followItem.Text = "フォローする";
-                followItem.Click += new EventHandler(newItem_Click);
+                followItem.Click += new EventHandler(followItem_Click);
                 if (type == 3)
                 {
                     followItem.Text += "*";
@@ -453,16 +453,16 @@ namespace NorsaTec
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void newItem_Click(object sender, EventArgs e)
+        void followItem_Click(object sender, EventArgs e)
         {
-            if (MessageBox.Show(this, "フォロー" + (tmpFollow ? "解除": string.Empty) + "してもよろしいですか？", "確認",
+            if (MessageBox.Show(this, "フォロー" + (isFollowing ? "解除": string.Empty) + "してもよろしいですか？", "確認",
                        MessageBoxButtons.OKCancel, MessageBoxIcon.Question,
                         MessageBoxDefaultButton.Button1) != DialogResult.OK)
             {
                 return;
             }
             string url = "https://api.twitter.com/1.1/friendships/create.json";
-            if (tmpFollow)
+            if (isFollowing)
             {
                 url = "https://api.twitter.com/1.1/friendships/destroy.json";
             }
@@ -774,7 +774,7 @@ namespace NorsaTec
             {
                 //値セット
                 otw.ConsumerKey = consKey;
-                otw.ConsumerSecret = consSelect;
+                otw.ConsumerSecret = consSecret;
                 otw.Token = curToken;
                 otw.TokenSecret = curTokenSec;
                 string webStream = otw.oAuthWebRequest(oAuthTwitter.Method.GET, url, string.Empty);
@@ -1288,7 +1288,7 @@ namespace NorsaTec
 
                 if (newMaxVal != null)
                 {
-                    stab.moreReadFunc1 = "since_id=" + newMaxVal.ToString();
+                    stab.moreReadParam = "since_id=" + newMaxVal.ToString();
                 }
             }
             //更新するのはこのタブ(updateTimeLineはcurstを読む)

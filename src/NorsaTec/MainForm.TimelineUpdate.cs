@@ -105,9 +105,9 @@ namespace NorsaTec
                             // loading.
                             if (comboBox2SelectedIndex == 0 || comboBox2SelectedIndex == 1 || comboBox2SelectedIndex == 11)
                             {
-                                if (curst.autoLine && ((comboBox2SelectedIndex == 0 && curst.lastSearchType == 1 && curst.textBox3.Text.Replace("@", "").Equals(curst.lastSTeam)) ||
-                                    (comboBox2SelectedIndex == 1 && curst.lastSearchType == 2 && curst.textBox3.Text.Equals(curst.lastSTeam)) ||
-                                    (comboBox2SelectedIndex == 11 && curst.lastSearchType == 11 && curst.lastSTeam2.Equals(curst.lastSTeam))))
+                                if (curst.autoLine && ((comboBox2SelectedIndex == 0 && curst.lastSearchType == 1 && curst.textBox3.Text.Replace("@", "").Equals(curst.lastSearchTerm)) ||
+                                    (comboBox2SelectedIndex == 1 && curst.lastSearchType == 2 && curst.textBox3.Text.Equals(curst.lastSearchTerm)) ||
+                                    (comboBox2SelectedIndex == 11 && curst.lastSearchType == 11 && curst.lastListName.Equals(curst.lastSearchTerm))))
                                 {
                                     autoRefresh = false;
                                 }
@@ -133,11 +133,11 @@ namespace NorsaTec
                                 }
                                 if (settingData.chgTcoMode) condition += "&include_entities=t";
                                 curst.lastSearchType = 1; // ユーザ発言検索 | user tweet search
-                                // moreReadFunc2 keeps the screen name without "@". The type-10
+                                // moreReadTarget keeps the screen name without "@". The type-10
                                 // read-more path uses it to rebuild the screen_name parameter.
-                                curst.moreReadFunc2 = curst.textBox3.Text.Trim().Replace("@", "");
+                                curst.moreReadTarget = curst.textBox3.Text.Trim().Replace("@", "");
                                 curst.autoLine = true;
-                                curst.lastSTeam = curst.moreReadFunc2;
+                                curst.lastSearchTerm = curst.moreReadTarget;
                             }
                             else if (comboBox2SelectedIndex == 1)
                             {
@@ -153,11 +153,11 @@ namespace NorsaTec
                                 condition = "?q=" + twEnc(curst.textBox3.Text) + jp + "&rpp=" + (settingData.tlCount > 100 ? 100 : settingData.tlCount);
                                 if (settingData.chgTcoMode) condition += "&include_entities=t";
                                 curst.lastSearchType = 2; // キーワード検索 | keyword search
-                                // For keyword search, moreReadFunc2 stores the full query. The
+                                // For keyword search, moreReadTarget stores the full query. The
                                 // type-11 refresh reuses it unchanged.
-                                curst.moreReadFunc2 = condition;
+                                curst.moreReadTarget = condition;
                                 curst.autoLine = true;
-                                curst.lastSTeam = curst.textBox3.Text;
+                                curst.lastSearchTerm = curst.textBox3.Text;
                             }
                             else if (comboBox2SelectedIndex == 2) // フォロー | follower
                             {
@@ -210,10 +210,10 @@ namespace NorsaTec
                             }
                             else if (comboBox2SelectedIndex == 11)
                             {
-                                // lastSTeam must look like "user/list". Without a "/", the [1]
+                                // lastSearchTerm must look like "user/list". Without a "/", the [1]
                                 // index throws, and the outer catch only logs it.
-                                string pUserName = curst.lastSTeam.Split('/')[0].Replace("@", "");
-                                string pListName = curst.lastSTeam.Split('/')[1];
+                                string pUserName = curst.lastSearchTerm.Split('/')[0].Replace("@", "");
+                                string pListName = curst.lastSearchTerm.Split('/')[1];
                                 // The format string has no placeholders, so both arguments are
                                 // ignored. The owner and slug are sent only through the query
                                 // string added below.
@@ -223,7 +223,7 @@ namespace NorsaTec
                                 condition += string.Format("&slug={0}&owner_screen_name={1}", pListName, pUserName);
                                 curst.lastSearchType = 11;
                                 curst.autoLine = true;
-                                curst.lastSTeam2 = curst.lastSTeam;
+                                curst.lastListName = curst.lastSearchTerm;
                             }
                             else if (comboBox2SelectedIndex == 12)
                             {
@@ -249,7 +249,7 @@ namespace NorsaTec
                         break;
 
                     // Read-more for a tab. moreReadType says whether the tab mirrors the home
-                    // timeline (1), mentions (2) or a search list (3). moreReadFunc1 holds the
+                    // timeline (1), mentions (2) or a search list (3). moreReadParam holds the
                     // paging parameter to append.
                     case 10: // 他のタブからのmore取得 | other-tab more-obtain
                         setgrid = curst.dataGridView3;
@@ -257,7 +257,7 @@ namespace NorsaTec
                         if (curst.moreReadType == 1)
                         {
                             sUrl = tlUrl;
-                            condition += "&" + curst.moreReadFunc1;
+                            condition += "&" + curst.moreReadParam;
                             // type is set to 0 or 1 so that the lastId update switch runs for
                             // these timelines. The rows still go into the tab's own table, though.
                             type = 0;
@@ -265,7 +265,7 @@ namespace NorsaTec
                         else if (curst.moreReadType == 2)
                         {
                             sUrl = mnUrl;
-                            condition += "&" + curst.moreReadFunc1;
+                            condition += "&" + curst.moreReadParam;
                             type = 1;
                         }
                         else if (curst.moreReadType == 3)
@@ -275,8 +275,8 @@ namespace NorsaTec
                             switch (curst.lastSearchType)
                             {
                                 case 1:
-                                    condition += "&screen_name=" + curst.moreReadFunc2;
-                                    condition += "&" + curst.moreReadFunc1;
+                                    condition += "&screen_name=" + curst.moreReadTarget;
+                                    condition += "&" + curst.moreReadParam;
                                     break;
 
                                 case 5:
@@ -284,39 +284,39 @@ namespace NorsaTec
                                 case 8:
                                 case 9:
                                 case 12:
-                                    condition += "&" + curst.moreReadFunc1;
+                                    condition += "&" + curst.moreReadParam;
                                     break;
 
                                 case 11:
                                     condition = condition.Replace("count=", "per_page=");
-                                    condition += "&" + curst.moreReadFunc1;
-                                    // lastUrl has no query, so the list's owner and slug (lastSTeam2, "@user/list") go here.
-                                    condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastSTeam2.Split('/')[1], curst.lastSTeam2.Split('/')[0].Replace("@", ""));
+                                    condition += "&" + curst.moreReadParam;
+                                    // lastUrl has no query, so the list's owner and slug (lastListName, "@user/list") go here.
+                                    condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastListName.Split('/')[1], curst.lastListName.Split('/')[0].Replace("@", ""));
                                     break;
 
                                 case 2:
-                                    // For keyword search, moreReadFunc1 is the server's next_page
+                                    // For keyword search, moreReadParam is the server's next_page
                                     // value, which already starts with "?". It therefore replaces
                                     // the query instead of being appended.
-                                    condition = curst.moreReadFunc1;
+                                    condition = curst.moreReadParam;
                                     break;
 
                                 case 3:
-                                    condition += "&" + curst.moreReadFunc1;
+                                    condition += "&" + curst.moreReadParam;
                                     break;
 
                                 case 4:
                                     // Cursored user lists rebuild the query from the cursor
                                     // parameter alone, dropping count.
-                                    condition = "?" + curst.moreReadFunc1;
+                                    condition = "?" + curst.moreReadParam;
                                     break;
 
                                 case 7:
-                                    condition = "?" + curst.moreReadFunc1;
+                                    condition = "?" + curst.moreReadParam;
                                     break;
 
                                 case 10:
-                                    condition += "&" + curst.moreReadFunc1;
+                                    condition += "&" + curst.moreReadParam;
                                     break;
                             }
                         }
@@ -338,21 +338,21 @@ namespace NorsaTec
                             case 8:
                             case 9:
                             case 12:
-                                condition += "&" + curst.moreReadFunc1;
+                                condition += "&" + curst.moreReadParam;
                                 // Entities are requested here no matter what chgTcoMode is set to.
                                 condition += "&include_entities=t";
                                 // A user tab names its user again, as read-more does; without it the signed-in user's posts come back.
-                                if (curst.lastSearchType == 1) condition += "&screen_name=" + curst.moreReadFunc2;
+                                if (curst.lastSearchType == 1) condition += "&screen_name=" + curst.moreReadTarget;
                                 break;
 
                             case 11:
                                 condition = condition.Replace("count=", "per_page=");
-                                condition += "&" + curst.moreReadFunc1;
-                                condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastSTeam2.Split('/')[1], curst.lastSTeam2.Split('/')[0].Replace("@", ""));
+                                condition += "&" + curst.moreReadParam;
+                                condition += string.Format("&slug={0}&owner_screen_name={1}", curst.lastListName.Split('/')[1], curst.lastListName.Split('/')[0].Replace("@", ""));
                                 break;
 
                             case 2:
-                                condition = curst.moreReadFunc2;
+                                condition = curst.moreReadTarget;
                                 break;
                         }
                         listtype = curst.lastSearchType;
@@ -364,7 +364,7 @@ namespace NorsaTec
                     try {
                         // 取得要求 | acquisition request
                         otw.ConsumerKey = consKey;
-                        otw.ConsumerSecret = consSelect;
+                        otw.ConsumerSecret = consSecret;
                         otw.Token = curToken;
                         otw.TokenSecret = curTokenSec;
                         bool sFlg = false;
@@ -613,7 +613,7 @@ namespace NorsaTec
                         // read-more. This requires the grid's parent to be a SearchTab.
                         if (json["next_page"] != null) // next-page対応 | corresponding to next-page
                         {
-                            ((SearchTab)setgrid.Parent).moreReadFunc1 = getStringValue(json, "next_page");
+                            ((SearchTab)setgrid.Parent).moreReadParam = getStringValue(json, "next_page");
                         }
                         if (json["statuses"] != null)
                         {

@@ -26,16 +26,16 @@ namespace NorsaTec
         /// </summary>
         public int lastSearchType = -1;
         public int moreReadType = -1;
-        public string moreReadFunc1 = string.Empty;
+        public string moreReadParam = string.Empty;
         public int lastSearchPage = -1;      // 過去検索機能用(ユーザータイム)
         public string lastUrl = "";     // 過去検索機能用(検索THL用URL)
-        public string moreReadFunc2 = string.Empty;
+        public string moreReadTarget = string.Empty;
         /// <summary>
         /// MaxValue means no older-post limit has been set yet.
         /// </summary>
         public DateTime lastDateTime = DateTime.MaxValue;       // 過去検索機能用(ユーザータイム)
-        public string lastSTeam = "";   // lastSearchType == 2の場合のToユーザー名
-        public string lastSTeam2 = "";
+        public string lastSearchTerm = "";   // lastSearchType == 2の場合のToユーザー名
+        public string lastListName = "";
         public string moreCursor = string.Empty;        // json用の過去ログ検索用
         public string more2Cursor = string.Empty;       // json用の過去ログ検索用
         public bool autoLine;
