@@ -314,7 +314,7 @@ namespace NorsaTec
                             }
                         }
 
-                        getTline(9);
+                        getTline((int)UpdType.Search);
                     }
                     else
                     {

@@ -81,33 +81,33 @@ namespace NorsaTec
         private void mi_Click(object sender, EventArgs e)
         {
             string url = ((ToolStripMenuItem)sender).Text;
-            // Menu text starting with "@" opens a user search tab with comboBox2 set to index 0.
-            // Text starting with "#" opens a tag search with index 1. Anything else is treated as
+            // Menu text starting with "@" opens a user search tab (STtype.UserName).
+            // Text starting with "#" opens a tag search (STtype.TagName). Anything else is treated as
             // a link.
             if (url.IndexOf("@") == 0)
             {
                 SearchTab st = new SearchTab();
                 this.SetSearchTabStatus(st);
                 st.textBox3.Text = url;
-                st.comboBox2.SelectedIndex = 0;
+                st.comboBox2.SelectedIndex = (int)STtype.UserName;
                 // tabIndex is set to the count before the Add, so it is the new page's position.
-                // getTline(9) then reads the selected tab, which is why SelectedTab must be set
+                // getTline(UpdType.Search) then reads the selected tab, which is why SelectedTab must be set
                 // first.
                 st.tabIndex = this.tabControl4.TabPages.Count;
                 this.tabControl4.TabPages.Add(st);
                 this.tabControl4.SelectedTab = st;
-                this.getTline(9);
+                this.getTline((int)UpdType.Search);
             }
             else if (url.IndexOf("#") == 0)
             {
                 SearchTab st = new SearchTab();
                 this.SetSearchTabStatus(st);
                 st.textBox3.Text = url;
-                st.comboBox2.SelectedIndex = 1;
+                st.comboBox2.SelectedIndex = (int)STtype.TagName;
                 st.tabIndex = this.tabControl4.TabPages.Count;
                 this.tabControl4.TabPages.Add(st);
                 this.tabControl4.SelectedTab = st;
-                this.getTline(9);
+                this.getTline((int)UpdType.Search);
             }
             else
             {

@@ -722,9 +722,9 @@ namespace NorsaTec
 
             tabControl4.TabPages.Add(sp);
             tabControl4.SelectedTab = sp;
-            sp.comboBox2.SelectedIndex = 0;
-            // Search type 9 is the lookup run for this new tab.
-            getTline(9);
+            sp.comboBox2.SelectedIndex = (int)STtype.UserName;
+            // A search is the lookup run for this new tab.
+            getTline((int)UpdType.Search);
         }
 
         private void st_OnUInfoGetButtonDown(object sender, System.EventArgs e)

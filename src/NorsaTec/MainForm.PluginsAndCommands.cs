@@ -270,7 +270,7 @@ namespace NorsaTec
                             break;
                     }
                 }
-                getTline(10);
+                getTline((int)UpdType.MoreRead);
             }
             else
             {
@@ -301,7 +301,7 @@ namespace NorsaTec
                 tabControl4.TabPages.Add(stab);
                 tabControl4.SelectedTab = stab;
 
-                getTline(10);
+                getTline((int)UpdType.MoreRead);
             }
         }
 
@@ -1308,7 +1308,7 @@ namespace NorsaTec
 
             //非使用設定 
             stab.textBox3.Text = string.Empty;
-            stab.comboBox2.SelectedIndex = 1;
+            stab.comboBox2.SelectedIndex = (int)STtype.TagName;
 
             //タブを開く
             tabControl4.TabPages.Add(stab);

@@ -23,17 +23,17 @@ namespace NorsaTec
         /// </summary>
         private void updateTimeLine(int type, int comboBox2SelectedIndex)
         {
-            int token = type;
+            int requestKey = type;
             // Tab requests are keyed per tab, so the same kind of request from different tabs gets
             // different keys. For example, type 9 on tabIndex 3 gives key 309 and type 10 on
             // tabIndex 2 gives 210.
-            if (token >= 9) token += curst.tabIndex * 100;
+            if (requestKey >= 9) requestKey += curst.tabIndex * 100;
             // A request with the same key is already queued or running, so this duplicate is
             // dropped rather than queued again. The check and the entry are made under one lock.
             lock (tokenDic.SyncRoot)
             {
-                if (tokenDic.ContainsKey(token)) return;
-                tokenDic.Add(token, null);
+                if (tokenDic.ContainsKey(requestKey)) return;
+                tokenDic.Add(requestKey, null);
             }
             // Set once this request holds accessFlg; only then does the finally clear it.
             bool owner = false;
@@ -96,7 +96,7 @@ namespace NorsaTec
                         if (settingData.chgTcoMode) condition += "&include_entities=t";
                         break;
 
-                    case 9:
+                    case (int)UpdType.Search:
                         {
                             setgrid = curst.dataGridView3;
                             bool autoRefresh = true;
@@ -251,7 +251,7 @@ namespace NorsaTec
                     // Read-more for a tab. moreReadType says whether the tab mirrors the home
                     // timeline (1), mentions (2) or a search list (3). moreReadParam holds the
                     // paging parameter to append.
-                    case 10: // 他のタブからのmore取得 | other-tab more-obtain
+                    case (int)UpdType.MoreRead: // 他のタブからのmore取得 | other-tab more-obtain
                         setgrid = curst.dataGridView3;
                         setdt = curst.tabTimeLine;
                         if (curst.moreReadType == 1)
@@ -980,9 +980,9 @@ namespace NorsaTec
                 }
                     this.Invoke((dataGridChangeDelegate)gridUpdate, setgrid, setdt);
                     SendMeilFunc();
-                    // token is 1 only for a mentions fetch, so chgFst is set after the first
+                    // requestKey is 1 only for a mentions fetch, so chgFst is set after the first
                     // mentions load.
-                    if (token == 1)
+                    if (requestKey == 1)
                     {
                         chgFst = true;
                     }
@@ -1005,7 +1005,7 @@ namespace NorsaTec
                 // This request's key is released on every exit path, including the waiting timeout;
                 // the lock only by the request that holds it.
                 if (owner) accessFlg = false;
-                if (tokenDic.ContainsKey(token)) tokenDic.Remove(token);
+                if (tokenDic.ContainsKey(requestKey)) tokenDic.Remove(requestKey);
             }
         }
 
