@@ -505,7 +505,7 @@ namespace NorsaTec
                     // removed from the home table and the mention grid is rebound.
                     if (settingData.deleteEnable == false) return;
                     string delS = getStringValue(jObj["delete"]["status"], "id_str");
-                    deleteRowDelegate drd = new deleteRowDelegate(deleteRow2);
+                    deleteRowDelegate drd = new deleteRowDelegate(deleteRowById);
                     this.Invoke(drd, new object[] { this.timelineDt, delS });
                     dataGridChangeDelegate dcgt = new dataGridChangeDelegate(gridUpdate);
                     this.Invoke(dcgt, new object[] { this.dataGridView2, this.timelineMn });

@@ -36,7 +36,7 @@ namespace NorsaTec
             // "09:00-12:00/13:00-18:30". Both ends are inclusive, so at 18:30 that example returns
             // true and at 18:31 it returns false. A range is read as start <= now <= end within
             // one day, so a range that crosses midnight, such as "22:00-02:00", never matches.
-            DateTime nt = DateTime.Now;
+            DateTime now = DateTime.Now;
             // An empty or blank setting means there is no time limit.
             if (settingData.mailSendTime.Trim().Length == 0)
             {
@@ -44,49 +44,49 @@ namespace NorsaTec
             }
             try
             {
-                string[] swk = settingData.mailSendTime.Split('/');
+                string[] ranges = settingData.mailSendTime.Split('/');
 
-                foreach (string skey1 in swk)
+                foreach (string range in ranges)
                 {
                     // Entries that are not exactly "from-to" with "H:m" on both sides are skipped
                     // rather than rejected.
-                    string[] swk2 = skey1.Split('-');
-                    if (swk2.Length == 2)
+                    string[] ends = range.Split('-');
+                    if (ends.Length == 2)
                     {
-                        string[] swk3 = swk2[0].Split(':');
-                        string[] swk4 = swk2[1].Split(':');
+                        string[] fromParts = ends[0].Split(':');
+                        string[] toParts = ends[1].Split(':');
 
-                        if (swk3.Length == 2 && swk4.Length == 2)
+                        if (fromParts.Length == 2 && toParts.Length == 2)
                         {
-                            int fHour = int.Parse(swk3[0]);
-                            int fMin = int.Parse(swk3[1]);
+                            int fHour = int.Parse(fromParts[0]);
+                            int fMin = int.Parse(fromParts[1]);
 
-                            int tHour = int.Parse(swk4[0]);
-                            int tMin = int.Parse(swk4[1]);
+                            int tHour = int.Parse(toParts[0]);
+                            int tMin = int.Parse(toParts[1]);
 
-                            bool bswk = false;
+                            bool afterStart = false;
 
-                            if (fHour < nt.Hour)
+                            if (fHour < now.Hour)
                             {
-                                bswk = true;
+                                afterStart = true;
                             }
-                            else if (fHour == nt.Hour)
+                            else if (fHour == now.Hour)
                             {
-                                if (fMin <= nt.Minute)
+                                if (fMin <= now.Minute)
                                 {
-                                    bswk = true;
+                                    afterStart = true;
                                 }
                             }
 
-                            if (bswk)
+                            if (afterStart)
                             {
-                                if (tHour > nt.Hour)
+                                if (tHour > now.Hour)
                                 {
                                     return true;
                                 }
-                                else if (tHour == nt.Hour)
+                                else if (tHour == now.Hour)
                                 {
-                                    if (tMin >= nt.Minute)
+                                    if (tMin >= now.Minute)
                                     {
                                         return true;
                                     }
@@ -112,29 +112,27 @@ namespace NorsaTec
         /// <param name="dr"></param>
         private void WriteLog(DataRow dr)
         {
-            decimal scId = decimal.Parse(dr["Id"].ToString());
+            decimal statusId = decimal.Parse(dr["Id"].ToString());
             // Only ids above the last logged one are written, so rows seen again after a reload
             // are not logged twice. The id is stored before the write, so a row whose write fails
             // is not retried.
-            if (scId > settingData.lastLogId)
+            if (statusId > settingData.lastLogId)
             {
-                settingData.lastLogId = scId;
-                string logFilep = string.Empty;
+                settingData.lastLogId = statusId;
                 // There is one file per account per day, for example "name_20240101.log", in the
                 // log directory.
                 string logFn = curName + "_" + DateTime.Now.ToString("yyyyMMdd");
 
-                logFilep = Path.Combine(settingData.logDirectory, logFn + ".log");
+                string logFilePath = Path.Combine(settingData.logDirectory, logFn + ".log");
 
                 // The file is appended to in Shift-JIS. logFormat receives the arguments {0} Name,
                 // {1} Status, {2} Time, {3} Id and {4} IMGUrl.
-                using (StreamWriter logw = new StreamWriter(logFilep, true, Encoding.GetEncoding("sjis")))
+                using (StreamWriter logw = new StreamWriter(logFilePath, true, Encoding.GetEncoding("sjis")))
                 {
                     try
                     {
                         // A format error only skips this line. The id has already advanced.
-                        string wStr = String.Format(settingData.logFormat, dr["Name"], dr["Status"], dr["Time"], dr["Id"], dr["IMGUrl"]);
-                        logw.WriteLine(wStr);
+                        logw.WriteLine(String.Format(settingData.logFormat, dr["Name"], dr["Status"], dr["Time"], dr["Id"], dr["IMGUrl"]));
                     }
                     catch
                     {
@@ -188,7 +186,7 @@ namespace NorsaTec
         }
 
         //idから行を削除
-        private void deleteRow2(DataTable dt, string delId)
+        private void deleteRowById(DataTable dt, string delId)
         {
             // The id is placed inside quotes in a DataTable filter expression, so it must not
             // contain a quote.
@@ -358,9 +356,10 @@ namespace NorsaTec
         /// <summary>
         /// 画像をキャッシュの有無で適切に処理し返す
         /// </summary>
-        /// <param name="p">画像のURL</param>
+        /// <param name="imageUrl">画像のURL</param>
+        /// <param name="screenName">ユーザー名</param>
         /// <returns>画像データ</returns>
-        private Image getImageData(string p, string userId)
+        private Image getImageData(string imageUrl, string screenName)
         {
             if (breakFlg)
             {
@@ -372,17 +371,16 @@ namespace NorsaTec
                 return null;
             }
 
-            string baseImageUrl = p;
+            string baseImageUrl = imageUrl;
             // Unless the URL is a "_bigger" icon, the "_normal." size is swapped for "_mini.".
             // That rewritten URL is both the download address and the cache key.
             if (baseImageUrl.IndexOf("_bigger") == -1)
             {
-                baseImageUrl = p.Replace("_normal.", "_mini.");
+                baseImageUrl = imageUrl.Replace("_normal.", "_mini.");
             }
-            // Disk file names are prefixed with the user id, so two users whose icons share a file
-            // name do not collide.
-            string wkfn = userId + "_" + Path.GetFileName(baseImageUrl);
-            string fileName = Path.Combine(imageDirectory, wkfn);
+            // Disk file names are prefixed with the screen name, so two users whose icons share a
+            // file name do not collide.
+            string fileName = Path.Combine(imageDirectory, screenName + "_" + Path.GetFileName(baseImageUrl));
 
             // Lookup order: memory cache, then the disk file (only when logging is on), then an
             // icon already held by a row of either timeline, and only then a download.
@@ -399,15 +397,15 @@ namespace NorsaTec
                 return fromFile;
             }
 
-            // The lookups in the tables use the original URL p, not the rewritten one, and the URL
+            // The lookups in the tables use the original imageUrl, not the rewritten one, and the URL
             // is escaped for use inside the filter quotes.
-            if (timelineDt.Select("[IMGUrl] = '" + ToSqlEscapeString(p) + "' AND [IC] IS NOT NULL").Length > 0)
+            if (timelineDt.Select("[IMGUrl] = '" + ToSqlEscapeString(imageUrl) + "' AND [IC] IS NOT NULL").Length > 0)
             {
-                return (System.Drawing.Image)timelineDt.Select("IMGUrl = '" + ToSqlEscapeString(p) + "' AND IC IS NOT NULL")[0]["IC"];
+                return (System.Drawing.Image)timelineDt.Select("IMGUrl = '" + ToSqlEscapeString(imageUrl) + "' AND IC IS NOT NULL")[0]["IC"];
             }
-            else if (timelineMn.Select("IMGUrl = '" + ToSqlEscapeString(p) + "' AND IC IS NOT NULL").Length > 0)
+            else if (timelineMn.Select("IMGUrl = '" + ToSqlEscapeString(imageUrl) + "' AND IC IS NOT NULL").Length > 0)
             {
-                return (Image)timelineMn.Select("IMGUrl = '" + ToSqlEscapeString(p) + "' AND IC IS NOT NULL")[0]["IC"];
+                return (Image)timelineMn.Select("IMGUrl = '" + ToSqlEscapeString(imageUrl) + "' AND IC IS NOT NULL")[0]["IC"];
             }
 
             //画像ダウンロードして適宜処理
@@ -420,9 +418,9 @@ namespace NorsaTec
                 // saved.
                 // Read into memory, since a Bitmap keeps reading the stream it was made from.
                 MemoryStream copy = new MemoryStream();
-                using (Stream ms = wc.OpenRead(ServiceUrl.Replace(baseImageUrl)))
+                using (Stream response = wc.OpenRead(ServiceUrl.Replace(baseImageUrl)))
                 {
-                    ms.CopyTo(copy);
+                    response.CopyTo(copy);
                 }
                 copy.Position = 0;
                 img = new Bitmap(copy);
@@ -431,8 +429,7 @@ namespace NorsaTec
                 // example 48x48 to 24x24. Smaller icons keep their size.
                 if (img.Height > iwidth)
                 {
-                    Bitmap resizeImg = new Bitmap(img, new Size(iwidth, iwidth));
-                    img = resizeImg;
+                    img = new Bitmap(img, new Size(iwidth, iwidth));
                 }
                 if (settingData.useCash)
                 {
@@ -635,23 +632,22 @@ namespace NorsaTec
             otw.Token = curToken;
             otw.TokenSecret = curTokenSec;
 
-            // That is one attempt plus up to 3 retries, 100 ms apart, after which the post reports
-            // failure.
-            int retryCnt2 = 3;
-            bool retry2 = false;
-            int retryCnt = 0;
+            // That is one attempt plus up to retryCnt retries, 100 ms apart, after which the post
+            // reports failure.
+            bool posted = false;
+            int retryCount = 0;
 
-            while (retry2 == false)
+            while (posted == false)
             {
                 try
                 {
                     otw.oAuthWebRequest(oAuthTwitter.Method.POST, postUrl, sendData);
-                    retry2 = true;
+                    posted = true;
                 }
                 catch (Exception ex)
                 {
-                    retryCnt++;
-                    if (retryCnt > retryCnt2)
+                    retryCount++;
+                    if (retryCount > retryCnt)
                     {
                         return false;
                     }
@@ -738,8 +734,6 @@ namespace NorsaTec
                     MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
-
-            string swk = string.Format("https://api.twitter.com/1.1/users/show/{0}.json", st.textBox3.Text.Trim().Replace("@", string.Empty));
         }
 
         /// <summary>
@@ -818,9 +812,9 @@ namespace NorsaTec
         /// <summary>
         /// 指定ＩＤに対して処理種別に応じたPOSTを行う
         /// </summary>
-        /// <param name="p"></param>
-        /// <param name="tmpId"></param>
-        private void postFromId(int p, string tmpId)
+        /// <param name="postType"></param>
+        /// <param name="targetId"></param>
+        private void postFromId(int postType, string targetId)
         {
 
             // DoEvents lets the status text paint before the blocking request.
@@ -833,31 +827,28 @@ namespace NorsaTec
             }
             string postUrlStr = string.Empty;
 
-            string sendData = string.Empty;
-            sendData = string.Format("id={0}", tmpId);
+            string sendData = string.Format("id={0}", targetId);
             // Types: 0 delete, 1 retweet, 2 favourite, 3 unfavourite, 4 block, 5 unblock. Any
             // other value leaves the URL empty.
-            int postType = p;
-
             switch (postType)
             {
                 case 0:
-                    postUrlStr = string.Format(delUrl, tmpId);
+                    postUrlStr = string.Format(delUrl, targetId);
                     break;
                 case 1:
-                    postUrlStr = string.Format(retUrl, tmpId);
+                    postUrlStr = string.Format(retUrl, targetId);
                     break;
                 case 2:
-                    postUrlStr = string.Format(fabUrl, tmpId);
+                    postUrlStr = string.Format(fabUrl, targetId);
                     break;
                 case 3:
-                    postUrlStr = string.Format(fabdelUrl, tmpId);
+                    postUrlStr = string.Format(fabdelUrl, targetId);
                     break;
                 case 4:
-                    postUrlStr = string.Format(blockUrl, tmpId);
+                    postUrlStr = string.Format(blockUrl, targetId);
                     break;
                 case 5:
-                    postUrlStr = string.Format(unblockUrl, tmpId);
+                    postUrlStr = string.Format(unblockUrl, targetId);
                     break;
             }
             try
@@ -868,20 +859,20 @@ namespace NorsaTec
                 otw.Token = curToken;
                 otw.TokenSecret = curTokenSec;
 
-                bool retry = false;
+                bool posted = false;
                 int retryCount = 0;
 
-                while (retry == false)
+                while (posted == false)
                 {
                     try
                     {
                         otw.oAuthWebRequest(oAuthTwitter.Method.POST, postUrlStr, sendData);
-                        retry = true;
+                        posted = true;
                     }
                     catch
                     {
                         // Block and unblock are not retried and fail without a message.
-                        if (p == 4 || p == 5)
+                        if (postType == 4 || postType == 5)
                         {
                             return;
                         }
@@ -1181,8 +1172,7 @@ namespace NorsaTec
                         {
                             if (tptar is SearchTab)
                             {
-                                SearchTab stwk = (SearchTab)tptar;
-                                stwk.dataGridView3.Font = chgFont1;
+                                ((SearchTab)tptar).dataGridView3.Font = chgFont1;
                             }
                         }
 
@@ -1206,8 +1196,7 @@ namespace NorsaTec
                         {
                             if (tptar is SearchTab)
                             {
-                                SearchTab stwk = (SearchTab)tptar;
-                                stwk.dataGridView3.Font = defFont1;
+                                ((SearchTab)tptar).dataGridView3.Font = defFont1;
                             }
                         }
                         this.Font = defFontForm;
