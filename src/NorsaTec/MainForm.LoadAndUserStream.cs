@@ -221,9 +221,9 @@ namespace NorsaTec
             }
         }
 
-        private void otw_OnDataOff(Guid targetToken, int text, Exception ex)
+        private void otw_OnDataOff(Guid targetToken, int code, Exception ex)
         {
-            if (text != 0)
+            if (code != 0)
             {
                 if (this.connectToken == targetToken)
                 {
@@ -313,7 +313,6 @@ namespace NorsaTec
                     // Stream messages carrying id_str are treated as posts. Other messages are
                     // checked for a delete notice, and anything else is ignored.
                     ulong statusId = ulong.Parse(getStringValue(jObj, "id_str"));
-                    Object[] Objs = { statusId };
                     DataRow dr = null;
                     try
                     {
@@ -356,7 +355,7 @@ namespace NorsaTec
                     dr["IMGUrl"] = getStringValue(jObj["user"], "profile_image_url");
 
                     dr["InReplyToId"] = getStringValue(jObj, "in_reply_to_status_id");
-                    string replyStr = string.Empty;
+                    string retweetSuffix = string.Empty;
                     bool retweeted = false;
                     // For a retweet with retweetSourceDisp set, the row shows the original
                     // author's name, icon, client and privacy, and the retweeter is appended as
@@ -368,7 +367,7 @@ namespace NorsaTec
                         if (settingData.retweetSourceDisp)
                         {
                             dr["StatusOrigin"] = "[↩]" + getStringValue(jObj["retweeted_status"], "text").Replace("\t", " ");
-                            replyStr = " [RT from @" + dr["ScreenName"].ToString() + "]";
+                            retweetSuffix = " [RT from @" + dr["ScreenName"].ToString() + "]";
                             switch (settingData.nameVisibleType)
                             {
                                 case 1:
@@ -452,11 +451,11 @@ namespace NorsaTec
                         {
                             viaStr = string.Empty;
                         }
-                        dr["Status"] = dr["StatusOrigin"].ToString() + viaStr + replyStr;
+                        dr["Status"] = dr["StatusOrigin"].ToString() + viaStr + retweetSuffix;
                     }
                     else
                     {
-                        dr["Status"] = dr["StatusOrigin"] + replyStr;
+                        dr["Status"] = dr["StatusOrigin"] + retweetSuffix;
                     }
                     try
                     {
@@ -504,9 +503,9 @@ namespace NorsaTec
                     // When deletes are disabled, delete notices are dropped. Otherwise the row is
                     // removed from the home table and the mention grid is rebound.
                     if (settingData.deleteEnable == false) return;
-                    string delS = getStringValue(jObj["delete"]["status"], "id_str");
+                    string deletedId = getStringValue(jObj["delete"]["status"], "id_str");
                     deleteRowDelegate drd = new deleteRowDelegate(deleteRowById);
-                    this.Invoke(drd, new object[] { this.timelineDt, delS });
+                    this.Invoke(drd, new object[] { this.timelineDt, deletedId });
                     dataGridChangeDelegate dcgt = new dataGridChangeDelegate(gridUpdate);
                     this.Invoke(dcgt, new object[] { this.dataGridView2, this.timelineMn });
                 }
@@ -880,11 +879,11 @@ namespace NorsaTec
                     // or copy tables skip this block entirely.
                     if (dt == this.timelineDt || dt == this.timelineMn)
                     {
-                        bool tlspl = dt == this.timelineMn;
+                        bool isMention = dt == this.timelineMn;
                         if (CheckMute(dr["ScreenName"].ToString()) == false)
                         {
                             //メール送信追加(時間の都合で複雑な条件式に・・・)
-                            if (settingData.useMailSendTimeLine || (settingData.useMailSendMentions && tlspl == true))
+                            if (settingData.useMailSendTimeLine || (settingData.useMailSendMentions && isMention == true))
                             {
                                 // The user's own posts never trigger mail.
                                 if (dr["ScreenName"].Equals(curName) == false)
@@ -892,20 +891,20 @@ namespace NorsaTec
                                     // The filter is split on commas, so "foo,bar" matches either
                                     // word. An empty filter setting gives one empty string, and
                                     // IndexOf("") is 0, so every post would then match.
-                                    string[] mailCon = settingData.useMailSendTimeLineFilter.Split(',');
+                                    string[] mailFilters = settingData.useMailSendTimeLineFilter.Split(',');
                                     bool mailFlg = false;
                                     // For mentions, any post is mailed without looking at the
                                     // filter words.
-                                    if (settingData.useMailSendMentions && tlspl == true)
+                                    if (settingData.useMailSendMentions && isMention == true)
                                     {
                                         mailFlg = true;
                                     }
                                     else
                                     {
                                         string sendStr = dr["Status"].ToString();
-                                        foreach (string mCurstr in mailCon)
+                                        foreach (string filterWord in mailFilters)
                                         {
-                                            if (sendStr.IndexOf(mCurstr) >= 0)
+                                            if (sendStr.IndexOf(filterWord) >= 0)
                                             {
                                                 mailFlg = true;
                                                 break;
@@ -913,7 +912,7 @@ namespace NorsaTec
                                             // The "@@" prefix lets a filter entry such as "@@Name"
                                             // match on the display name instead of the text.
                                             string fromStr = "@@" + dr["Name"].ToString();
-                                            if (fromStr.IndexOf(mCurstr) >= 0)
+                                            if (fromStr.IndexOf(filterWord) >= 0)
                                             {
                                                 mailFlg = true;
                                                 break;
@@ -923,7 +922,7 @@ namespace NorsaTec
                                     if (mailFlg)
                                     {
                                         string sendText = string.Format(settingData.mailMessageLineTemplate, dr["Name"], dr["Status"], dr["Time"]);
-                                        if (tlspl)
+                                        if (isMention)
                                         {
                                             mSendMentions.Add(sendText);
                                         }
@@ -1010,29 +1009,29 @@ namespace NorsaTec
                         if (mSendTline.Count > 0 || mSendMentions.Count > 0)
                         {
                             string sendText = string.Empty;
-                            StringBuilder wkText1 = new StringBuilder();
-                            foreach (string ts1 in (string[])mSendTline.ToArray(typeof(string)))
+                            StringBuilder timelineLines = new StringBuilder();
+                            foreach (string line in (string[])mSendTline.ToArray(typeof(string)))
                             {
-                                wkText1.Append(ts1);
+                                timelineLines.Append(line);
                             }
-                            StringBuilder wkText2 = new StringBuilder();
-                            foreach (string ts2 in (string[])mSendMentions.ToArray(typeof(string)))
+                            StringBuilder mentionLines = new StringBuilder();
+                            foreach (string line in (string[])mSendMentions.ToArray(typeof(string)))
                             {
-                                wkText2.Append(ts2);
+                                mentionLines.Append(line);
                             }
-                            string wkText11 = string.Empty;
-                            string wkText22 = string.Empty;
-                            if (wkText1.Length > 0)
+                            string timelineSection = string.Empty;
+                            string mentionSection = string.Empty;
+                            if (timelineLines.Length > 0)
                             {
                                 // Each section is formatted only when it has lines. An empty
                                 // section passes an empty string into mailMessageTemplate.
-                                wkText11 = string.Format(settingData.mailMessageTimeLineTemplate, wkText1.ToString());
+                                timelineSection = string.Format(settingData.mailMessageTimeLineTemplate, timelineLines.ToString());
                             }
-                            if (wkText2.Length > 0)
+                            if (mentionLines.Length > 0)
                             {
-                                wkText22 = string.Format(settingData.mailMessageMentionsTemplate, wkText2.ToString());
+                                mentionSection = string.Format(settingData.mailMessageMentionsTemplate, mentionLines.ToString());
                             }
-                            sendText = string.Format(settingData.mailMessageTemplate, wkText11, wkText22);
+                            sendText = string.Format(settingData.mailMessageTemplate, timelineSection, mentionSection);
                             // The queues are reset and the timestamp moved only when sending
                             // succeeds. After a failure, the lines stay queued for the next
                             // attempt.
@@ -1074,8 +1073,8 @@ namespace NorsaTec
 
         private void iGridAddRow(C1FlexGrid fx, DataTable dt, DataRow dr)
         {
-            // The add and AcceptChanges happen under the rows' SyncRoot. This matches the lock
-            // other table writers may take, and AcceptChanges leaves the new row Unchanged.
+            // The add and AcceptChanges happen under the rows' SyncRoot, and AcceptChanges leaves
+            // the new row Unchanged.
             lock (dt.Rows.SyncRoot)
             {
                 dt.Rows.Add(dr);

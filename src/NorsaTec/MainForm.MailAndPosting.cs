@@ -522,7 +522,7 @@ namespace NorsaTec
 
                 dgv.Cols[4].Style.Font = new Font(dgv.Font.FontFamily, 8);
 
-                // CFlexではVisibleが最初から有効のため、Autosizeで問題が発生する。
+                // C1FlexGridではVisibleが最初から有効のため、Autosizeで問題が発生する。
                 dgv.AutoSizeRows();
                 if (dgv.Visible == false)
                 {

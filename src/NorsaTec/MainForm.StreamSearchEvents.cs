@@ -41,7 +41,7 @@ namespace NorsaTec
                 bool flg;
                 dr["IsPrivate"] = bool.TryParse(getStringValue(shown["user"], "protected"), out flg) && flg;
 
-                string replyStr = string.Empty;
+                string retweetSuffix = string.Empty;
                 string status;
                 if (rt == null)
                 {
@@ -50,7 +50,7 @@ namespace NorsaTec
                 else if (settingData.retweetSourceDisp)
                 {
                     status = "[↩]" + getStringValue(rt, "text");
-                    replyStr = " [RT from @" + getStringValue(jObj["user"], "screen_name") + "]";
+                    retweetSuffix = " [RT from @" + getStringValue(jObj["user"], "screen_name") + "]";
                 }
                 else
                 {
@@ -70,7 +70,7 @@ namespace NorsaTec
                 }
                 dr["StatusOrigin"] = status;
                 viaStr = settingData.showClientName && viaStr.Length != 0 && !viaStr.Equals("web") ? " (via." + getText(viaStr) + ")" : string.Empty;
-                dr["Status"] = status + viaStr + replyStr;
+                dr["Status"] = status + viaStr + retweetSuffix;
                 dr["favorited"] = bool.TryParse(getStringValue(jObj, "favorited"), out flg) && flg;
                 dr["Time"] = DateTime.ParseExact(getStringValue(jObj, "created_at"), "ddd MMM dd HH':'mm':'ss zz'00' yyyy",
                     DateTimeFormatInfo.InvariantInfo, DateTimeStyles.None);
@@ -88,7 +88,7 @@ namespace NorsaTec
         /// <summary>
         /// ストリーム検索の終了。検索条件を入力できる状態に戻す
         /// </summary>
-        private void otw_s_OnDataOff(Guid curToken, int text, Exception ex)
+        private void otw_s_OnDataOff(Guid curToken, int code, Exception ex)
         {
             // 止めた検索の終了は無視する(新しい検索を止めてしまうため)
             if (curToken != this.searchToken) return;

@@ -27,7 +27,7 @@ namespace oAuthLib
             remove { _updateData -= value; }
         }
 
-        public delegate void stopDelegate(Guid curToken, Int32 text, Exception ex);
+        public delegate void stopDelegate(Guid curToken, Int32 code, Exception ex);
         event stopDelegate _stopData;
         public event stopDelegate OnDataOff
         {

@@ -915,9 +915,9 @@ namespace oAuthLib
         }
 
         /// <summary>
-        /// text is the end code: 0 for a normal end, 1 for an end caused by an exception.
+        /// code is the end code: 0 for a normal end, 1 for an end caused by an exception.
         /// </summary>
-        public delegate void stopDelegate(Guid curToken, int text, Exception ex);
+        public delegate void stopDelegate(Guid curToken, int code, Exception ex);
         public delegate void updateDataDelegate(string text);
         #endregion
     }
