@@ -41,13 +41,13 @@ namespace NorsaTec
         private void OpenPluginTab(SupportType supportType, object sender)
         {
             //実行
-            string run = ((ToolStripMenuItem)sender).OwnerItem.Tag.ToString();
-            string path = run.Substring(0, run.IndexOf(","));
-            string cl = run.Substring(run.IndexOf(",")+1);
+            string pluginTag = ((ToolStripMenuItem)sender).OwnerItem.Tag.ToString();
+            string path = pluginTag.Substring(0, pluginTag.IndexOf(","));
+            string className = pluginTag.Substring(pluginTag.IndexOf(",")+1);
 
             //プラグイン発見
             Assembly asem = Assembly.LoadFrom(path);
-            IWNTwitTab it = (IWNTwitTab)asem.CreateInstance(cl);
+            IWNTwitTab it = (IWNTwitTab)asem.CreateInstance(className);
 
             //タブ作成
             tabControl4.TabPages.Add(it);
@@ -126,11 +126,11 @@ namespace NorsaTec
         private void getWebTwitter(IWNTwitTab tab, oAuthTwitter.Method meth, string url, string param, string id)
         {
             //Get Value
-            string webStream = getWebTwitter(meth, url, param);
+            string response = getWebTwitter(meth, url, param);
 
             //画面側に通知する
             NotSyncWebDataReturns nsw = new NotSyncWebDataReturns(tab.NotSyncWebDataReturns);
-            this.Invoke(nsw, new object[] { id, webStream });
+            this.Invoke(nsw, new object[] { id, response });
         }
 
         /// <summary>
@@ -162,13 +162,13 @@ namespace NorsaTec
             //Get Value
             bool ret = false;
             int cnt = 0;
-            string webStream = string.Empty;
+            string response = string.Empty;
             while (!ret)
             {
                 try
                 {
                     // oAuthWebRequest itself puts the parameters of a POST on the URL.
-                    webStream = otw.oAuthWebRequest(meth, url, param);
+                    response = otw.oAuthWebRequest(meth, url, param);
                     ret = true;
                 }
                 catch
@@ -184,7 +184,7 @@ namespace NorsaTec
                     }
                 }
             }
-            return webStream;
+            return response;
         }
 
         /// <summary>
@@ -359,10 +359,10 @@ namespace NorsaTec
             {
                 try
                 {
-                    string webStream = otw.oAuthWebRequest(oAuthTwitter.Method.GET, url + param, param);
+                    string response = otw.oAuthWebRequest(oAuthTwitter.Method.GET, url + param, param);
                     ret = true;
 
-                    JObject jObj = JObject.Parse(webStream);
+                    JObject jObj = JObject.Parse(response);
                     try
                     {
                         if(getStringValue(jObj["relationship"]["target"], "followed_by").ToLower()
@@ -777,9 +777,9 @@ namespace NorsaTec
                 otw.ConsumerSecret = consSecret;
                 otw.Token = curToken;
                 otw.TokenSecret = curTokenSec;
-                string webStream = otw.oAuthWebRequest(oAuthTwitter.Method.GET, url, string.Empty);
+                string response = otw.oAuthWebRequest(oAuthTwitter.Method.GET, url, string.Empty);
 
-                JObject jObj = JObject.Parse(webStream);
+                JObject jObj = JObject.Parse(response);
 
                 Console.WriteLine(jObj.ToString());
 
@@ -951,44 +951,43 @@ namespace NorsaTec
         // URLの場所を全て記録しておく辞書 
         Dictionary<int, string> urlList = new Dictionary<int, string>();
         // ユーザーのつぶやきからURLを探す
-        urlList = new Dictionary<int, string>();
         setDicList(whole, "http://", urlList);
         setDicList(whole, "https://", urlList);
 
-        bool enabled = false;
+        bool inUrl = false;
         StringBuilder urlStr = new StringBuilder();
-        int j = 0;
+        int urlStart = 0;
 
         for (int i = 0; i < whole.Length; i++)
         {
-            if (!enabled)
+            if (!inUrl)
             {
                 if (urlList.ContainsKey(i))
                 {
                     urlStr = new StringBuilder(whole[i].ToString());
-                    enabled = true;
-                    j = i;
+                    inUrl = true;
+                    urlStart = i;
                 }
             }
             else
             {
                 if (!Regex.IsMatch(whole[i].ToString(), @"[-_.!~*'()a-zA-Z0-9;:/?@&=+$,%#]", RegexOptions.IgnoreCase))
                 {
-                    if (enabled)
+                    if (inUrl)
                     {
                         if (urlList.ContainsValue(urlStr.ToString()))
                         {
-                            urlList.Remove(j);
+                            urlList.Remove(urlStart);
                         }
                         else if (!urlStr.ToString().Trim().Equals("@"))
                         {
-                            urlList[j] = urlStr.ToString();
+                            urlList[urlStart] = urlStr.ToString();
                         }
                         else
                         {
-                            urlList.Remove(j);
+                            urlList.Remove(urlStart);
                         }
-                        enabled = false;
+                        inUrl = false;
                     }
                 }
                 else
@@ -997,21 +996,21 @@ namespace NorsaTec
                 }
             }
         }
-        if (enabled)
+        if (inUrl)
         {
             if (urlList.ContainsValue(urlStr.ToString()))
             {
-                urlList.Remove(j);
+                urlList.Remove(urlStart);
             }
             else if (!urlStr.ToString().Equals("@"))
             {
-                urlList[j] = urlStr.ToString();
+                urlList[urlStart] = urlStr.ToString();
             }
             else
             {
-                urlList.Remove(j);
+                urlList.Remove(urlStart);
             }
-            enabled = false;
+            inUrl = false;
         }
         //URLを短縮させる
         foreach (int tmpLink in urlList.Keys)
@@ -1031,11 +1030,10 @@ namespace NorsaTec
         /// ショートURLを取得する
         /// </summary>
         /// <returns></returns>
-        private string getShortUrl(string p)
+        private string getShortUrl(string longUrl)
         {
-            string url  = "url=" + twEnc(p);
-            string rett = GetWebDataWithPost("http://shorturl.example/x/getsurl.php", Encoding.UTF8, url);
-            return rett;
+            string postData = "url=" + twEnc(longUrl);
+            return GetWebDataWithPost("http://shorturl.example/x/getsurl.php", Encoding.UTF8, postData);
         }
 
         /// <summary>

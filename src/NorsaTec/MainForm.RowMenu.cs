@@ -46,16 +46,15 @@ namespace NorsaTec
                 {
                     if (e.Button == MouseButtons.Right)
                     {
-                        C1.Win.C1FlexGrid.C1FlexGrid _sender = (C1.Win.C1FlexGrid.C1FlexGrid)sender;
                         ContextMenuStrip cmenu = new ContextMenuStrip();
 
                         //ポップメニューキー情報
-                        tmpId = _sender.Rows[hi.Row]["Id"].ToString();
-                        tmpName = _sender.Rows[hi.Row]["ScreenName"].ToString();
-                        tmpStatus = _sender.Rows[hi.Row]["StatusOrigin"].ToString();
+                        tmpId = dg.Rows[hi.Row]["Id"].ToString();
+                        tmpName = dg.Rows[hi.Row]["ScreenName"].ToString();
+                        tmpStatus = dg.Rows[hi.Row]["StatusOrigin"].ToString();
                         // The grid and row number are kept so handlers can read or change this
                         // exact row later.
-                        tmpLine = _sender;      //ポップメニューアイテム用保持（ポップメニューのアイテム変更イベントからコントロールデータを取る）
+                        tmpLine = dg;      //ポップメニューアイテム用保持（ポップメニューのアイテム変更イベントからコントロールデータを取る）
                         tmpLineNo = hi.Row;
 
                         ToolStripMenuItem reply = new ToolStripMenuItem();
@@ -67,8 +66,8 @@ namespace NorsaTec
 
                         // IsPrivate can be DBNull for rows where it was never set, so it is
                         // checked before the cast to bool.
-                        if (_sender.Rows[hi.Row]["IsPrivate"] != System.DBNull.Value &&
-                            (bool)_sender.Rows[hi.Row]["IsPrivate"] == true)
+                        if (dg.Rows[hi.Row]["IsPrivate"] != System.DBNull.Value &&
+                            (bool)dg.Rows[hi.Row]["IsPrivate"] == true)
                         {
                             // The marker is only appended to the menu text; the quote handler is
                             // the same either way.
@@ -87,7 +86,7 @@ namespace NorsaTec
                         cmenu.Items.Add(retweet3);
 
                         // Reposting is offered only for posts by other users.
-                        if (!_sender.Rows[hi.Row]["ScreenName"].Equals(this.curName))
+                        if (!dg.Rows[hi.Row]["ScreenName"].Equals(this.curName))
                         {
                             ToolStripSeparator tss2 = new ToolStripSeparator();
                             cmenu.Items.Add(tss2);
@@ -100,10 +99,10 @@ namespace NorsaTec
 
                         // With no favourite state, the item is left out entirely rather than
                         // guessed.
-                        if (_sender.Rows[hi.Row]["favorited"] != System.DBNull.Value)
+                        if (dg.Rows[hi.Row]["favorited"] != System.DBNull.Value)
                         {
                             ToolStripMenuItem favorita = new ToolStripMenuItem();
-                            if ((bool)_sender.Rows[hi.Row]["favorited"] == false)
+                            if ((bool)dg.Rows[hi.Row]["favorited"] == false)
                             {
                                 favorita.Text = "お気に入り";
                             }
@@ -116,7 +115,7 @@ namespace NorsaTec
                         }
 
                         // Only rows that answer another post get the reply-chain entry.
-                        if (_sender.Rows[hi.Row]["InReplyToId"].ToString().Length > 0)
+                        if (dg.Rows[hi.Row]["InReplyToId"].ToString().Length > 0)
                         {
                             ToolStripMenuItem reply2 = new ToolStripMenuItem();
                             reply2.Text = "リプライ参照";
@@ -126,8 +125,8 @@ namespace NorsaTec
 
                         // Deletion is allowed for one's own posts, and for rows whose text carries
                         // the repost marker naming the signed-in user.
-                        if (_sender.Rows[hi.Row]["ScreenName"].Equals(this.curName) ||
-                            _sender.Rows[hi.Row]["Status"].ToString().Contains("[RT from @" + this.curName + "]"))
+                        if (dg.Rows[hi.Row]["ScreenName"].Equals(this.curName) ||
+                            dg.Rows[hi.Row]["Status"].ToString().Contains("[RT from @" + this.curName + "]"))
                         {
                             ToolStripMenuItem del = new ToolStripMenuItem();
                             del.Text = "削除";
@@ -156,7 +155,7 @@ namespace NorsaTec
                         block.Click += new EventHandler(block_Click);
                         // A grid Tag of 10 marks a grid that lists blocked users, so the item
                         // unblocks. Tag "1"/"0" tells block_Click which way to go.
-                        if (_sender.Tag != null && _sender.Tag.Equals(10))
+                        if (dg.Tag != null && dg.Tag.Equals(10))
                         {
                             // Blockチェック中
                             block.Text = "ブロック解除";
@@ -204,7 +203,7 @@ namespace NorsaTec
                         // Keys in these three dictionaries are character positions in pstrText
                         // where a candidate starts. The scan below tests ContainsKey(i) for each
                         // index, so only non-negative keys can ever open a token.
-                        string pstrText = _sender.Rows[hi.Row]["Status"].ToString();
+                        string pstrText = dg.Rows[hi.Row]["Status"].ToString();
                         setDicList(pstrText, "@", pdics);
                         setDicList(pstrText, "＠", pdics);
                         setDicList(pstrText, "http://", purldics);
@@ -212,10 +211,10 @@ namespace NorsaTec
                         setDicList(pstrText, "#", ptagdics);
                         setDicList(pstrText, "＃", ptagdics);
 
-                        bool findCod = false;
-                        StringBuilder pstrCod = new StringBuilder();
+                        bool inToken = false;
+                        StringBuilder pstrToken = new StringBuilder();
                         int findType = -1;
-                        int pos1 = -1;
+                        int tokenStart = -1;
 
                         // This is a one-pass tokenizer. When an index is a known start, a token
                         // opens there. It then grows while characters match the allowed set, and
@@ -224,30 +223,30 @@ namespace NorsaTec
                         // over a user.
                         for (int i = 0; i < pstrText.Length; i++)
                         {
-                            if (findCod == false)
+                            if (inToken == false)
                             {
                                 if (pdics.ContainsKey(i))
                                 {
-                                    pstrCod = new StringBuilder(pstrText[i].ToString());
-                                    findCod = true;
+                                    pstrToken = new StringBuilder(pstrText[i].ToString());
+                                    inToken = true;
                                     findType = 0;
-                                    pos1 = i;
+                                    tokenStart = i;
                                 }
 
                                 if (purldics.ContainsKey(i))
                                 {
-                                    pstrCod = new StringBuilder(pstrText[i].ToString());
-                                    findCod = true;
+                                    pstrToken = new StringBuilder(pstrText[i].ToString());
+                                    inToken = true;
                                     findType = 1;
-                                    pos1 = i;
+                                    tokenStart = i;
                                 }
 
                                 if (ptagdics.ContainsKey(i))
                                 {
-                                    pstrCod = new StringBuilder(pstrText[i].ToString());
-                                    findCod = true;
+                                    pstrToken = new StringBuilder(pstrText[i].ToString());
+                                    inToken = true;
                                     findType = 2;
-                                    pos1 = i;
+                                    tokenStart = i;
                                 }
                             }
                             else
@@ -255,62 +254,62 @@ namespace NorsaTec
                                 if (Regex.IsMatch(pstrText[i].ToString(), "[-_.!~*'()a-zA-Z0-9;:/?@&=+$,%#]", RegexOptions.IgnoreCase) &&
                                      (findType == 1 || pstrText[i] != ':'))
                                 {
-                                    pstrCod.Append(pstrText[i]);
+                                    pstrToken.Append(pstrText[i]);
                                 }
                                 else
                                 {
                                     // 終わり
-                                    if (findCod == true)
+                                    if (inToken == true)
                                     {
                                         if (findType == 0)
                                         {
                                             //名前
-                                            pstrCod.Replace("＠", "@");
+                                            pstrToken.Replace("＠", "@");
                                             // A value that is already present, including the
                                             // author under -1, is removed at this position, so
                                             // each user appears once in the menu. A lone "@" with
                                             // nothing after it is removed too.
-                                            if (pdics.ContainsValue(pstrCod.ToString().Replace(":", "")))
+                                            if (pdics.ContainsValue(pstrToken.ToString().Replace(":", "")))
                                             {
-                                                pdics.Remove(pos1);
+                                                pdics.Remove(tokenStart);
                                             }
                                             else
                                             {
-                                                if (!pstrCod.ToString().Trim().Equals("@"))
+                                                if (!pstrToken.ToString().Trim().Equals("@"))
                                                 {
                                                     // Colons are stripped before storing, so "@abc:" and
                                                     // "@abc" count as the same name.
-                                                    pdics[pos1] = pstrCod.ToString().Replace(":", "");
+                                                    pdics[tokenStart] = pstrToken.ToString().Replace(":", "");
                                                 }
                                                 else
                                                 {
-                                                    pdics.Remove(pos1);
+                                                    pdics.Remove(tokenStart);
                                                 }
                                             }
 
-                                            findCod = false;
+                                            inToken = false;
 
                                         }
                                         else if (findType == 1)
                                         {
                                             //url
-                                            if (purldics.ContainsValue(pstrCod.ToString()))
+                                            if (purldics.ContainsValue(pstrToken.ToString()))
                                             {
-                                                purldics.Remove(pos1);
+                                                purldics.Remove(tokenStart);
                                             }
                                             else
                                             {
-                                                if (!pstrCod.ToString().Trim().Equals("@"))
+                                                if (!pstrToken.ToString().Trim().Equals("@"))
                                                 {
-                                                    purldics[pos1] = pstrCod.ToString();
+                                                    purldics[tokenStart] = pstrToken.ToString();
                                                 }
                                                 else
                                                 {
-                                                    purldics.Remove(pos1);
+                                                    purldics.Remove(tokenStart);
                                                 }
                                             }
 
-                                            findCod = false;
+                                            inToken = false;
 
                                         }
                                         else if (findType == 2)
@@ -322,28 +321,28 @@ namespace NorsaTec
                                             // space or other punctuation.
                                             if (Regex.IsMatch(pstrText[i].ToString(), "[Ａ-Ｚａ-ｚ０-９ぁ-ヶ一-龠朗-鶴々ー]+"))
                                             {
-                                                pstrCod.Append(pstrText[i]);
+                                                pstrToken.Append(pstrText[i]);
                                             }
                                             else
                                             {
                                                 // 全角は許可
-                                                pstrCod.Replace('＃', '#');
-                                                if (ptagdics.ContainsValue(pstrCod.ToString()))
+                                                pstrToken.Replace('＃', '#');
+                                                if (ptagdics.ContainsValue(pstrToken.ToString()))
                                                 {
-                                                    ptagdics.Remove(pos1);
+                                                    ptagdics.Remove(tokenStart);
                                                 }
                                                 else
                                                 {
-                                                    if (!pstrCod.ToString().Equals("#"))
+                                                    if (!pstrToken.ToString().Equals("#"))
                                                     {
-                                                        ptagdics[pos1] = pstrCod.ToString();
+                                                        ptagdics[tokenStart] = pstrToken.ToString();
                                                     }
                                                     else
                                                     {
-                                                        ptagdics.Remove(pos1);
+                                                        ptagdics.Remove(tokenStart);
                                                     }
                                                 }
-                                                findCod = false;
+                                                inToken = false;
                                             }
 
                                         }
@@ -354,27 +353,27 @@ namespace NorsaTec
                         }
 
                         // 最後まで文字が残っていんたら終わりなので拾う
-                        if (findCod == true)
+                        if (inToken == true)
                         {
                             if (findType == 0)
                             {
                                 //名前
-                                pstrCod.Replace("＠", "@");
-                                if (pdics.ContainsValue(pstrCod.ToString().Replace(":", "")))
+                                pstrToken.Replace("＠", "@");
+                                if (pdics.ContainsValue(pstrToken.ToString().Replace(":", "")))
                                 {
-                                    pdics.Remove(pos1);
+                                    pdics.Remove(tokenStart);
                                 }
                                 else
                                 {
                                     // Unlike the in-loop test, there is no Trim here. A name
                                     // ending the text is compared exactly against "@".
-                                    if (!pstrCod.ToString().Equals("@"))
+                                    if (!pstrToken.ToString().Equals("@"))
                                     {
-                                        pdics[pos1] = pstrCod.ToString().Replace(":", "");
+                                        pdics[tokenStart] = pstrToken.ToString().Replace(":", "");
                                     }
                                     else
                                     {
-                                        pdics.Remove(pos1);
+                                        pdics.Remove(tokenStart);
                                     }
                                 }
 
@@ -382,19 +381,19 @@ namespace NorsaTec
                             else if (findType == 1)
                             {
                                 //url
-                                if (purldics.ContainsValue(pstrCod.ToString()))
+                                if (purldics.ContainsValue(pstrToken.ToString()))
                                 {
-                                    purldics.Remove(pos1);
+                                    purldics.Remove(tokenStart);
                                 }
                                 else
                                 {
-                                    if (!pstrCod.ToString().Equals("@"))
+                                    if (!pstrToken.ToString().Equals("@"))
                                     {
-                                        purldics[pos1] = pstrCod.ToString();
+                                        purldics[tokenStart] = pstrToken.ToString();
                                     }
                                     else
                                     {
-                                        purldics.Remove(pos1);
+                                        purldics.Remove(tokenStart);
                                     }
                                 }
 
@@ -403,25 +402,25 @@ namespace NorsaTec
                             {
                                 //tag
                                 // 全角は許可
-                                pstrCod.Replace('＃', '#');
-                                if (ptagdics.ContainsValue(pstrCod.ToString()))
+                                pstrToken.Replace('＃', '#');
+                                if (ptagdics.ContainsValue(pstrToken.ToString()))
                                 {
-                                    ptagdics.Remove(pos1);
+                                    ptagdics.Remove(tokenStart);
                                 }
                                 else
                                 {
-                                    if (!pstrCod.ToString().Equals("#"))
+                                    if (!pstrToken.ToString().Equals("#"))
                                     {
-                                        ptagdics[pos1] = pstrCod.ToString();
+                                        ptagdics[tokenStart] = pstrToken.ToString();
                                     }
                                     else
                                     {
-                                        ptagdics.Remove(pos1);
+                                        ptagdics.Remove(tokenStart);
                                     }
                                 }
                             }
 
-                            findCod = false;
+                            inToken = false;
                         }
 
                         if (pdics.Count > 0 || purldics.Count > 0 || ptagdics.Count > 0)
@@ -497,7 +496,7 @@ namespace NorsaTec
 
                         // A row with its own Style has been coloured, so the same handler is
                         // offered as a reset instead.
-                        if (_sender.Rows[hi.Row].Style == null)
+                        if (dg.Rows[hi.Row].Style == null)
                         {
                             ToolStripMenuItem tmi = new ToolStripMenuItem();
                             tmi.Text = "行に色を付ける";
@@ -691,10 +690,9 @@ namespace NorsaTec
         {
             //全員に返信
 
-            string tmp = ((System.Windows.Forms.ToolStripMenuItem)sender).Tag.ToString();
             // The joined names are prefixed to whatever is already typed. Reply name and id are
             // set so the post is sent as an answer to this row.
-            this.textBox1.Text = tmp + this.textBox1.Text;
+            this.textBox1.Text = ((System.Windows.Forms.ToolStripMenuItem)sender).Tag.ToString() + this.textBox1.Text;
             this.replyName = tmpName;
             this.replyId = tmpId;
 
@@ -706,8 +704,7 @@ namespace NorsaTec
 
             // Copy reuses the grid's Ctrl+C key handling on the stored grid instead of copying
             // text here.
-            System.Windows.Forms.KeyEventArgs kk = new KeyEventArgs(Keys.C | Keys.Control);
-            dataGridView1_KeyDown(tmpLine, kk);
+            dataGridView1_KeyDown(tmpLine, new KeyEventArgs(Keys.C | Keys.Control));
         }
 
         private void urlOpen_Click(object sender, EventArgs e)
