@@ -736,8 +736,8 @@ namespace NorsaTec
             verLabel.Text = "Ver." + System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
             foreach (C1FlexGrid grid in new C1FlexGrid[] { dataGridView1, dataGridView2, c1FlexGrid1 })
             {
-                grid.Styles.Add("test");
-                grid.Styles["test"].BackColor = Color.FromArgb(0xFF, 222, 222);
+                grid.Styles.Add("RowColor");
+                grid.Styles["RowColor"].BackColor = Color.FromArgb(0xFF, 222, 222);
                 grid.Styles.Add("MensStye");
                 grid.Styles["MensStye"].BackColor = Color.FromName(settingData.mensColor);
             }

@@ -527,7 +527,7 @@ namespace NorsaTec
         {
             if (tmpLine.Rows[tmpLineNo].Style == null)
             {
-                tmpLine.Rows[tmpLineNo].Style = tmpLine.Styles["test"];
+                tmpLine.Rows[tmpLineNo].Style = tmpLine.Styles["RowColor"];
             }
             else
             {

@@ -43,8 +43,8 @@ namespace NorsaTec
 
         private void UnLoadTabToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool del = false;
-            bool boolCheck = false;
+            bool asked = false;
+            bool closeSaved = false;
             // 閉じると一覧が詰まるので、コピーを回す(Monoでは次のタブが飛ばされる)
             foreach (TabPage tp in new System.Collections.ArrayList(tabControl4.TabPages))
             {
@@ -52,20 +52,20 @@ namespace NorsaTec
                 {
                     if (((SearchTab)tp).SavedTab)
                     {
-                        // The confirmation is asked at most once per call; the answer in boolCheck
+                        // The confirmation is asked at most once per call; the answer in closeSaved
                         // then applies to every saved tab that follows.
-                        if (del == false)
+                        if (asked == false)
                         {
                             if (MessageBox.Show(this, "保存済タブも閉じますか？\r\n（保存設定は解除されます）", "確認"
                                 , MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                             {
-                                boolCheck = true;
+                                closeSaved = true;
                             }
-                            del = true;
+                            asked = true;
                         }
                         // Saved tabs are only closed, and their saved entry dropped, when the user
                         // answered Yes; otherwise they stay open.
-                        if (boolCheck)
+                        if (closeSaved)
                         {
                             tabList.Remove(((SearchTab)tp).SavedTabInfoNo);
                             // 設定にも反映する(TabSaveToolStripMenuItem_Clickと同じ)
@@ -217,8 +217,8 @@ namespace NorsaTec
         private void button7_Click(object sender, EventArgs e)
         {
 
-            oAuthTwitter.Method hm = oAuthTwitter.Method.POST;
-            string hu = "https://stream.twitter.com/1/statuses/filter.json";
+            oAuthTwitter.Method method = oAuthTwitter.Method.POST;
+            string url = "https://stream.twitter.com/1/statuses/filter.json";
 
             // Stops any running stream first; DoEvents gives the UI a chance to process pending
             // messages before the new search starts.
@@ -237,11 +237,11 @@ namespace NorsaTec
             // Index 0 sends the term as a track keyword; index 1 resolves a screen name to a
             // numeric user id and sends it as follow.
             otw_s.type = comboBox2.SelectedIndex;
-            string pm = String.Empty;
+            string postData = String.Empty;
 
             if (comboBox2.SelectedIndex == 0)
             {
-                pm = "track=" + twEnc(textBox3.Text.Trim());
+                postData = "track=" + twEnc(textBox3.Text.Trim());
             }
             else if (comboBox2.SelectedIndex == 1)
             {
@@ -253,7 +253,7 @@ namespace NorsaTec
                         "https://api.twitter.com/1.1/users/show.json?screen_name=" + twEnc(textBox3.Text.Trim().Replace("@", String.Empty)),
                         String.Empty);
                     JObject jo = JObject.Parse(res);
-                    pm = "follow=" + getStringValue(jo, "id");
+                    postData = "follow=" + getStringValue(jo, "id");
                 }
                 catch
                 {
@@ -277,7 +277,7 @@ namespace NorsaTec
             this.searchToken = Guid.NewGuid();
             otw_s.UniqKey = this.searchToken;
 
-            otw_s.startOAuthWebStream(hm, hu, pm);
+            otw_s.startOAuthWebStream(method, url, postData);
 
         }
 
@@ -298,12 +298,12 @@ namespace NorsaTec
 
         private void PauseToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            bool m = false;
+            bool paused = false;
             if (tabControl4.SelectedTab == tabPage1)
             {
                 PauseHome = !PauseHome;
-                m = PauseHome;
-                if (m)
+                paused = PauseHome;
+                if (paused)
                 {
                     // Clone copies only the schema, so the copy starts empty.
                     timelineDtCpy = timelineDt.Clone();
@@ -325,8 +325,8 @@ namespace NorsaTec
             else if (tabControl4.SelectedTab == tabPage2)
             {
                 PauseMens = !PauseMens;
-                m = PauseMens;
-                if (m)
+                paused = PauseMens;
+                if (paused)
                 {
                     timelineMnCpy = timelineMn.Clone();
                 }
@@ -340,8 +340,8 @@ namespace NorsaTec
             else if (tabControl4.SelectedTab == tabPage5)
             {
                 PauseSearch = !PauseSearch;
-                m = PauseSearch;
-                if (m)
+                paused = PauseSearch;
+                if (paused)
                 {
                     timelineScCpy = timelineSc.Clone();
                 }
@@ -353,7 +353,7 @@ namespace NorsaTec
                 }
             }
 
-            if (m)
+            if (paused)
             {
                 // The "(P)" suffix marks a paused tab and is removed again on resume.
                 tabControl4.SelectedTab.Text += "(P)";
@@ -363,7 +363,7 @@ namespace NorsaTec
                 tabControl4.SelectedTab.Text = tabControl4.SelectedTab.Text.Replace("(P)", String.Empty);
             }
             statusMessage2(String.Empty);
-            PauseToolStripMenuItem.Checked = m;
+            PauseToolStripMenuItem.Checked = paused;
         }
 
         private void textBox3_Enter(object sender, EventArgs e)

@@ -166,7 +166,6 @@ namespace NorsaTec
 
         public void updateTabName()
         {
-            int t = lastSearchType;
         }
 
         protected override void WndProc(ref Message m)
@@ -235,15 +234,15 @@ namespace NorsaTec
             dataGridView3.Styles.Alternate.BackColor = Color.FromArgb(240, 255, 255);
             // This overrides the designer row height of 16, so rows are 26 pixels tall.
             dataGridView3.Rows.DefaultSize = 26;
-            dataGridView3.Styles.Add("test");
-            dataGridView3.Styles["test"].BackColor = Color.FromArgb(0xFF, 222, 222);
+            dataGridView3.Styles.Add("RowColor");
+            dataGridView3.Styles["RowColor"].BackColor = Color.FromArgb(0xFF, 222, 222);
         }
 
         /// <summary>
         /// This is true only when the point, in panel1 client coordinates, falls inside the close
         /// button square.
         /// </summary>
-        private bool GetTabCloseButtonRect(Point pt)
+        private bool IsOnTabCloseButton(Point pt)
         {
             //クローズボタンが押された時に動作
             if (GetTabCloseButtonRect(tabIndex).Contains(pt))
@@ -258,7 +257,7 @@ namespace NorsaTec
         {
             Point pt = new Point(e.X, e.Y);
 
-            if (GetTabCloseButtonRect(pt))
+            if (IsOnTabCloseButton(pt))
             {
                 // Clicking the close button disposes the whole tab page, which also removes it
                 // from its TabControl.
@@ -352,7 +351,7 @@ namespace NorsaTec
                             // stay in MainForm.
                             foreach (KeyValuePair<string, string> kvp in MainForm.listData)
                             {
-                                listDrop.Items.Add((object)(kvp.Key));
+                                listDrop.Items.Add(kvp.Key);
                             }
                         }
 
@@ -441,7 +440,7 @@ namespace NorsaTec
                     listDrop.Items.Clear();
                     foreach (KeyValuePair<string, string> kvp in MainForm.listData)
                     {
-                        listDrop.Items.Add((object)(kvp.Key));
+                        listDrop.Items.Add(kvp.Key);
                     }
                 }
             }

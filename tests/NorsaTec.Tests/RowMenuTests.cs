@@ -167,7 +167,7 @@ namespace NorsaTec.Tests
             Run(null, (server, form, home) => Ui.Run(() =>
             {
                 Click(Menu(form, home, 1001), "行に色を付ける");
-                Assert.Same(home.Styles["test"], home.Rows[Row(home, 1001)].Style);
+                Assert.Same(home.Styles["RowColor"], home.Rows[Row(home, 1001)].Style);
                 Click(Menu(form, home, 1001), "色を戻す");
                 Assert.Null(home.Rows[Row(home, 1001)].Style);
             }));
