@@ -14,17 +14,17 @@ namespace SolreRex
         private string _consumer_key;
         private string _consumer_secret;
         private string _token;
-        private string _secret;
+        private string _tokenSecret;
 
         private string _tweet_api = "https://api.twitter.com/1.1/statuses/update_with_media.json";
         private System.Threading.SynchronizationContext sc;
 
-        public VS2010_Twitter(string consumer_key, string consumer_secret, string token, string secret)
+        public VS2010_Twitter(string consumer_key, string consumer_secret, string token, string tokenSecret)
         {
             _consumer_key = consumer_key;
             _consumer_secret = consumer_secret;
             _token = token;
-            _secret = secret;
+            _tokenSecret = tokenSecret;
         }
 
 
@@ -70,11 +70,11 @@ namespace SolreRex
                 // Every key here starts with oauth_, so all go into the header. A key shorter than
                 // six characters would make Substring throw.
                 if (param != "" && p.Key.Substring(0, 6) == "oauth_") param += ", ";
-                if (p.Key.Substring(0, 6) == "oauth_") param += p.Key + "=" + Dd(p.Value);
+                if (p.Key.Substring(0, 6) == "oauth_") param += p.Key + "=" + Quote(p.Value);
             }
             // Header values are quoted and comma separated. The signature is escaped because
             // Base64 can contain '+', '/' and '='.
-            param += ", oauth_signature=" + Dd(System.Uri.EscapeDataString(sig));
+            param += ", oauth_signature=" + Quote(System.Uri.EscapeDataString(sig));
 
 
             // The boundary is "---" plus the hex tick count. Each delimiter line in the body is
@@ -194,15 +194,15 @@ namespace SolreRex
             string result = "";
 
             HttpWebRequest wr = (HttpWebRequest)ar.AsyncState;
-            HttpWebResponse ws = null;
+            HttpWebResponse response = null;
 
             try
             {
-                ws = (HttpWebResponse)wr.EndGetResponse(ar);
+                response = (HttpWebResponse)wr.EndGetResponse(ar);
                 System.Text.Encoding enc =
                     System.Text.Encoding.GetEncoding("UTF-8");
                 System.IO.StreamReader sr =
-                    new System.IO.StreamReader(ws.GetResponseStream(), enc);
+                    new System.IO.StreamReader(response.GetResponseStream(), enc);
                 result = sr.ReadToEnd();
                 sr.Close();
                 sr.Dispose();
@@ -249,9 +249,9 @@ namespace SolreRex
             }
         }
 
-        private string Dd(string base_string)
+        private string Quote(string value)
         {
-            return "\"" + base_string + "\"";
+            return "\"" + value + "\"";
         }
         private string Nonce()
         {
@@ -274,12 +274,12 @@ namespace SolreRex
         private string Signature(string target)
         {
             // The signing key is the consumer secret and the token secret joined by '&'.
-            string key = _consumer_secret + "&" + _secret;
+            string key = _consumer_secret + "&" + _tokenSecret;
 
-            byte[] k = System.Text.Encoding.UTF8.GetBytes(target);
-            HMACSHA1 signature = new HMACSHA1();
-            signature.Key = System.Text.Encoding.UTF8.GetBytes(key);
-            byte[] hashBytes = signature.ComputeHash(k);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(target);
+            HMACSHA1 hmac = new HMACSHA1();
+            hmac.Key = System.Text.Encoding.UTF8.GetBytes(key);
+            byte[] hashBytes = hmac.ComputeHash(data);
 
             return Convert.ToBase64String(hashBytes);
         }

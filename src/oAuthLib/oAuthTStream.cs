@@ -39,7 +39,7 @@ namespace oAuthLib
         }
 
 
-        private oAuthTwitter tclass;
+        private oAuthTwitter twitter;
         public int type;
 
         private Boolean streamGet;
@@ -60,7 +60,7 @@ namespace oAuthLib
 
         public oAuthTStream(oAuthTwitter oat)
         {
-            tclass = oat;
+            twitter = oat;
         }
 
         /// <summary>
@@ -81,7 +81,6 @@ namespace oAuthLib
 
             string normUrl = "";
             string normParams = "";
-            string authHeader = "";
 
             // For POST the form data is folded into the URL first so it is covered by the
             // signature.
@@ -102,14 +101,14 @@ namespace oAuthLib
             }
             var uri = new Uri(url);
 
-            string nonce = tclass.GenerateNonce();
-            string timeStamp = tclass.GenerateTimeStamp();
+            string nonce = twitter.GenerateNonce();
+            string timeStamp = twitter.GenerateTimeStamp();
 
-            string sig = tclass.GenerateSignature(uri,
-                tclass.ConsumerKey,
-                tclass.ConsumerSecret,
-                tclass.Token,
-                tclass.TokenSecret,
+            string sig = twitter.GenerateSignature(uri,
+                twitter.ConsumerKey,
+                twitter.ConsumerSecret,
+                twitter.Token,
+                twitter.TokenSecret,
                 method.ToString(),
                 timeStamp,
                 nonce,
@@ -131,9 +130,7 @@ namespace oAuthLib
                 normUrl = normUrl + "?";
             }
 
-            authHeader = WebRequestStream(method, normUrl + normParams, postData);
-
-            return authHeader;
+            return WebRequestStream(method, normUrl + normParams, postData);
         }
 
         public delegate void webRequestDelegate(HttpWebRequest req);
@@ -193,7 +190,7 @@ namespace oAuthLib
 
             Exception exError = null;
 
-            int err = -1;
+            int code = -1;
 
             // The token is captured at start; once UniqKey changes for a newer search, this loop
             // ends on its next line.
@@ -228,12 +225,12 @@ namespace oAuthLib
                 }
                 // The stop code is 0 for a normal end, 1 after an exception, and stays -1 only if
                 // neither assignment ran.
-                err = 0;
+                code = 0;
             }
             catch (Exception ex)
             {
                 exError = ex;
-                err = 1;
+                code = 1;
                 // A refused request still holds a connection through its error response.
                 if (response == null && ex is WebException)
                 {
@@ -249,7 +246,7 @@ namespace oAuthLib
                     stopDelegate stop = _stopData;
                     if (stop != null)
                     {
-                        stop(token, err, exError);
+                        stop(token, code, exError);
                     }
                     response.Close();
                     responseReader.Close();

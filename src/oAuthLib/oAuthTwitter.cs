@@ -198,12 +198,12 @@ namespace oAuthLib
             string res = null;
             #endregion
             #region HttpMethodをGETに書き換え
-            string t = oAuthWebRequest(Method.GET, REQUEST_TOKEN, string.Empty);
+            string reply = oAuthWebRequest(Method.GET, REQUEST_TOKEN, string.Empty);
             #endregion
             #region 戻り値解析
-            if (t.Length > 0)
+            if (reply.Length > 0)
             {
-                NameValueCollection qs = HttpUtility.ParseQueryString(t);
+                NameValueCollection qs = HttpUtility.ParseQueryString(reply);
                 if (qs[OAuthTokenKey] != null)
                 {
                     // The request token is kept both here and in _token (set below), so the access
@@ -213,8 +213,8 @@ namespace oAuthLib
                     res = AUTHORIZE + "?oauth_token=" + qs[OAuthTokenKey];
                     #endregion
                 }
-                string[] pbs = t.Split('&');
-                foreach (string s in pbs)
+                string[] pairs = reply.Split('&');
+                foreach (string s in pairs)
                 {
                     // The secret key is tested first. IndexOf(...) == 0 is a prefix test, so if
                     // the token key is a prefix of the secret key, testing it first would put the
@@ -268,12 +268,12 @@ namespace oAuthLib
         }
 
         // Pinつき認証
-        public void AccessTokenGetWithPIN(string PIN, string OAuthToken)
+        public void AccessTokenGetWithPIN(string pin, string requestToken)
         {
             // The PIN reaches the signing step through this field, and the request token through
             // Token.
-            this._pin = PIN;
-            this.Token = OAuthToken;
+            this._pin = pin;
+            this.Token = requestToken;
             string res = oAuthWebRequestWithPin(Method.GET, ACCESS_TOKEN, string.Empty);
             if (res.Length > 0) // res = oauth_token=***&oauth_token_secret=***&user_id=***&screen_name=***
             {
@@ -301,7 +301,7 @@ namespace oAuthLib
             // stored after the call.
             this.UserName = username;
             this.Password = password;
-            string res = oAuthWebRequest3(Method.GET, XAUTH_ACCESS_TOKEN, string.Empty);
+            string res = oAuthWebRequestXAuth(Method.GET, XAUTH_ACCESS_TOKEN, string.Empty);
             if (res.Length > 0) // res = oauth_token=***&oauth_token_secret=***&user_id=***&screen_name=***
             {
                 //Store the Token and Token Secret
@@ -341,13 +341,12 @@ namespace oAuthLib
         }
         /// <summary>
         /// Signs and sends one request. For POST the signed parameter string becomes the body and
-        /// the URL is SigBaseString alone; for GET the parameters go into the query string.
+        /// the URL is normalizedUrl alone; for GET the parameters go into the query string.
         /// </summary>
         public string oAuthWebRequest(Method method, string url, string postData, string media, string ContentType)
         {
-            string SigBaseString = "";
-            string Parameters = "";
-            string retString = "";
+            string normalizedUrl = "";
+            string normalizedParams = "";
 
             // Parseもとめるはずがないので２つは退避
             if (method == Method.POST_MEDIA)
@@ -394,33 +393,32 @@ namespace oAuthLib
             string sig = GenerateSignature(uri,
                 ConsumerKey, ConsumerSecret,
                 Token, TokenSecret,
-                method.ToString(), timeStamp, nonce, out SigBaseString, out Parameters);
+                method.ToString(), timeStamp, nonce, out normalizedUrl, out normalizedParams);
 
             // The media string is appended after the signature is computed, so the signature does
             // not cover it. It must begin with '&' (see oAuthWebRequestParams).
             if (media != null)
             {
-                Parameters += media;
+                normalizedParams += media;
             }
-            Parameters += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
+            normalizedParams += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
             #region GETで複数パターンあるので、oAuthWebRequestで成形
             // For POST the whole parameter string, media included, becomes the body and nothing is
             // left for the query.
             if (method == Method.POST || method == Method.POST_MEDIA)
             {
-                postData = Parameters;   // postDataの使用先を見るだけでデータ成型が出来る
-                Parameters = "";
+                postData = normalizedParams;   // postDataの使用先を見るだけでデータ成型が出来る
+                normalizedParams = "";
             }
             #endregion
 
             // '?' is added only when parameters remain for the query, that is, for GET.
-            if (Parameters.Length > 0)
+            if (normalizedParams.Length > 0)
             {
-                SigBaseString += "?";
+                normalizedUrl += "?";
             }
 
-            retString = WebRequest(method, SigBaseString + Parameters, postData, ContentType);
-            return retString;
+            return WebRequest(method, normalizedUrl + normalizedParams, postData, ContentType);
         }
         /// <summary>
         /// PIN variant: the same flow without media, signing with this.PIN. For GET, postData is
@@ -428,9 +426,8 @@ namespace oAuthLib
         /// </summary>
         public string oAuthWebRequestWithPin(Method method, string url, string postData)
         {
-            string SigBaseString = "";
-            string Parameters = "";
-            string retString = "";
+            string normalizedUrl = "";
+            string normalizedParams = "";
             if (method == Method.POST)
             {
                 if (postData.Length > 0)
@@ -475,32 +472,30 @@ namespace oAuthLib
             string sig = GenerateSignature(uri,
                 ConsumerKey, ConsumerSecret,
                 Token, TokenSecret,
-                method.ToString(), timeStamp, nonce, this.PIN, out SigBaseString, out Parameters);
+                method.ToString(), timeStamp, nonce, this.PIN, out normalizedUrl, out normalizedParams);
 
-            Parameters += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
+            normalizedParams += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
             if (method == Method.POST)
             {
-                postData = Parameters;
-                Parameters = "";
+                postData = normalizedParams;
+                normalizedParams = "";
             }
 
-            if (Parameters.Length > 0)
+            if (normalizedParams.Length > 0)
             {
-                SigBaseString += "?";
+                normalizedUrl += "?";
             }
 
-            retString = WebRequest(method, SigBaseString + Parameters, postData);
-            return retString;
+            return WebRequest(method, normalizedUrl + normalizedParams, postData);
         }
         /// <summary>
         /// xAuth variant of oAuthWebRequestWithPin, signing with UserName and Password instead of
         /// the PIN.
         /// </summary>
-        public string oAuthWebRequest3(Method method, string url, string postData)
+        public string oAuthWebRequestXAuth(Method method, string url, string postData)
         {
-            string SigBaseString = "";
-            string Parameters = "";
-            string retString = "";
+            string normalizedUrl = "";
+            string normalizedParams = "";
             if (method == Method.POST)
             {
                 if (postData.Length > 0)
@@ -546,22 +541,21 @@ namespace oAuthLib
                 ConsumerKey, ConsumerSecret,
                 Token, TokenSecret,
                 this.UserName, this.Password,
-                method.ToString(), timeStamp, nonce, out SigBaseString, out Parameters);
+                method.ToString(), timeStamp, nonce, out normalizedUrl, out normalizedParams);
 
-            Parameters += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
+            normalizedParams += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
             if (method == Method.POST)
             {
-                postData = Parameters;
-                Parameters = "";
+                postData = normalizedParams;
+                normalizedParams = "";
             }
 
-            if (Parameters.Length > 0)
+            if (normalizedParams.Length > 0)
             {
-                SigBaseString += "?";
+                normalizedUrl += "?";
             }
 
-            retString = WebRequest(method, SigBaseString + Parameters, postData);
-            return retString;
+            return WebRequest(method, normalizedUrl + normalizedParams, postData);
         }
         #region 指定可能なリクエスト
         public string oAuthWebRequestParams(Method method, string url, Dictionary<string, string> parameters)
@@ -597,20 +591,20 @@ namespace oAuthLib
                 url += param_url;
             }
 
-            string Post_url = null;
+            string mediaFields = null;
             // Each byte field starts with '&' because oAuthWebRequest appends this string straight
             // after the signed parameters, outside the signature.
             if (byte_parameters != null)
             {
-                Post_url = "";
+                mediaFields = "";
                 foreach (KeyValuePair<string, byte[]> x in byte_parameters)
                 {
-                    Post_url += "&";
-                    Post_url += x.Key;
-                    Post_url += "=";
+                    mediaFields += "&";
+                    mediaFields += x.Key;
+                    mediaFields += "=";
                     // oAuthWebRequestに渡る前に処理する必要あり
                     string encoded_value = UrlEncode(x.Value, Encoding.UTF8);
-                    Post_url += encoded_value;
+                    mediaFields += encoded_value;
                 }
             }
 
@@ -618,7 +612,7 @@ namespace oAuthLib
                             (
                                         method, url, 
                                         string.Empty,
-                                        Post_url,
+                                        mediaFields,
                                         ContentType
                             );
         }
@@ -764,9 +758,8 @@ namespace oAuthLib
         {
             // Opens the live stream: signs a GET for url and returns "" at once. Lines arrive
             // through OnRecieve and the end through OnDataOff.
-            string SigBaseString = "";
-            string Parameters = "";
-            string retString = "";
+            string normalizedUrl = "";
+            string normalizedParams = "";
 
             Uri uri = new Uri(url);
             string nonce = GenerateNonce();
@@ -776,25 +769,23 @@ namespace oAuthLib
             string sig = GenerateSignature(uri,
                 ConsumerKey, ConsumerSecret,
                 Token, TokenSecret,
-                "GET", timeStamp, nonce, out SigBaseString, out Parameters);
+                "GET", timeStamp, nonce, out normalizedUrl, out normalizedParams);
 
-            Parameters += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
+            normalizedParams += "&oauth_signature=" + HttpUtility.UrlEncode(sig);
 
             // UserStream 専用対応
             if (_pin.Length > 0)
             {
                 // Added after signing, so oauth_verifier is not part of the signature.
-                Parameters += "&oauth_verifier=" + _pin;
+                normalizedParams += "&oauth_verifier=" + _pin;
             }
 
-            if (Parameters.Length > 0)
+            if (normalizedParams.Length > 0)
             {
-                SigBaseString += "?";
+                normalizedUrl += "?";
             }
 
-            retString = WebRequestStream(SigBaseString + Parameters, postData);
-
-            return retString;
+            return WebRequestStream(normalizedUrl + normalizedParams, postData);
         }
 
         /// <summary>
@@ -855,22 +846,22 @@ namespace oAuthLib
                 // started. A null line means the server closed the stream.
                 while (streamGet && uniqKey == this.UniqKey && RKey == localKey)
                 {
-                    string responseData = responseReader.ReadLine();
+                    string line = responseReader.ReadLine();
                     errCnt = 0;
                     // A newer reader may have started while this one waited for the line; it passes
                     // the same line on, so this one stops without it.
-                    if (responseData == null || RKey != localKey)
+                    if (line == null || RKey != localKey)
                     {
                         break;
                     }
                     // Blank lines carry no data and are skipped, but they still reset errCnt.
-                    if (responseData.Equals(""))
+                    if (line.Equals(""))
                     {
                         continue;
                     }
                     if (OnRecieve != null)
                     {
-                        OnRecieve(responseData);
+                        OnRecieve(line);
                     }
                 }
                 // Code passed to OnDataOff is 0 for a normal end, or 1 when an exception ended the
