@@ -8,9 +8,9 @@ using Xunit;
 namespace NorsaTec.Tests
 {
     /// <summary>
-    /// The pieces the first commit was missing: settings file, paused rows, the grid's live view.
+    /// The settings file, rows held while paused, and the grid's live view.
     /// </summary>
-    public class BuildTests
+    public class SettingAndGridTests
     {
         [Fact]
         public void SettingWrittenBySaveSettingReadsBackEqual()
