@@ -584,10 +584,10 @@ namespace NorsaTec
 
                         break;
                 }
-                udlgt = new updateDataDelegateOrigin(updateTimeLine);
+                updateDelegate = new updateDataDelegateOrigin(updateTimeLine);
                 // The load runs on a thread-pool thread. Only the last IAsyncResult is kept, so an
                 // earlier call is never ended here.
-                iAsyncResult = udlgt.BeginInvoke(type, option, null, null);
+                iAsyncResult = updateDelegate.BeginInvoke(type, option, null, null);
             }
             catch (Exception e)
             {

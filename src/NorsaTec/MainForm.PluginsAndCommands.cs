@@ -1291,8 +1291,8 @@ namespace NorsaTec
             }
             //更新するのはこのタブ(updateTimeLineはcurstを読む)
             curst = stab;
-            udlgt = new updateDataDelegateOrigin(updateTimeLine);
-            iAsyncResult = udlgt.BeginInvoke(11, 0, null, null);
+            updateDelegate = new updateDataDelegateOrigin(updateTimeLine);
+            iAsyncResult = updateDelegate.BeginInvoke(11, 0, null, null);
         }
         /// <summary>
         /// 新タブ追加ボタン押下後処理

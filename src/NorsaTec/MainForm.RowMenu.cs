@@ -833,36 +833,36 @@ namespace NorsaTec
         {
             //リプライ参照
 
-            SearchTab tSh = new SearchTab();
-            SetSearchTabStatus(tSh);
+            SearchTab replyTab = new SearchTab();
+            SetSearchTabStatus(replyTab);
 
-            tSh.Text = "Reply";
+            replyTab.Text = "Reply";
             // Search input and auto reload are disabled because this tab holds a fixed chain, not
             // a query.
-            tSh.comboBox2.SelectedIndex = -1;
-            tSh.comboBox2.Enabled = false;
-            tSh.textBox3.Enabled = false;
-            tSh.listDrop.Enabled = false;
-            tSh.autoReload.Enabled = false;
+            replyTab.comboBox2.SelectedIndex = -1;
+            replyTab.comboBox2.Enabled = false;
+            replyTab.textBox3.Enabled = false;
+            replyTab.listDrop.Enabled = false;
+            replyTab.autoReload.Enabled = false;
 
             string pstrInreplay = this.tmpLine.Rows[tmpLineNo]["InReplyToId"].ToString();
 
             // リプライの対象の行追加
-            DataRow newDr = tSh.tabTimeLine.NewRow();
+            DataRow newDr = replyTab.tabTimeLine.NewRow();
             // The new row copies every column of the clicked row through its bound DataRowView.
             newDr.ItemArray = ((DataRowView)tmpLine.Rows[tmpLineNo].DataSource).Row.ItemArray;
 
             // clearDt is bound while rows are being added. The real table is bound only after the
             // loop, at the end.
-            tSh.dataGridView3.DataSource = clearDt;
-            tSh.dataGridView3.Visible = true;
+            replyTab.dataGridView3.DataSource = clearDt;
+            replyTab.dataGridView3.Visible = true;
 
-            tabControl4.TabPages.Add(tSh);
-            this.tabControl4.SelectedTab = tSh;
+            tabControl4.TabPages.Add(replyTab);
+            this.tabControl4.SelectedTab = replyTab;
 
             // 一旦
             newDr["InReplyToId"] = string.Empty;
-            tSh.tabTimeLine.Rows.Add(newDr);
+            replyTab.tabTimeLine.Rows.Add(newDr);
             // Each pass fetches the post with the current id and moves to its parent. An empty
             // parent id ends the chain.
             while (pstrInreplay.Length > 0)
@@ -893,7 +893,7 @@ namespace NorsaTec
                             DataRow insRow = null;
                             try
                             {
-                                insRow = tSh.tabTimeLine.NewRow();
+                                insRow = replyTab.tabTimeLine.NewRow();
                             }
                             catch
                             {
@@ -1069,7 +1069,7 @@ namespace NorsaTec
                                                                                DateTimeFormatInfo.InvariantInfo,
                                                                                DateTimeStyles.None);
 
-                            tSh.tabTimeLine.Rows.Add(insRow);
+                            replyTab.tabTimeLine.Rows.Add(insRow);
                         }
                     }
                     catch (Exception ex)
@@ -1088,12 +1088,12 @@ namespace NorsaTec
             }
 
             // Icons are loaded before the table is bound, so the rows appear with their images.
-            reloadImage(tSh.tabTimeLine);
+            reloadImage(replyTab.tabTimeLine);
 
-            tSh.dataGridView3.DataSource = tSh.tabTimeLine;
+            replyTab.dataGridView3.DataSource = replyTab.tabTimeLine;
 
             //超簡易版
-            bandWidth(tSh.dataGridView3);
+            bandWidth(replyTab.dataGridView3);
         }
 
         private void UserPlugsub_Click(object sender, System.EventArgs e)
