@@ -534,9 +534,9 @@ namespace NorsaTec
             }
         }
 
-        private void mensColChange(C1FlexGrid dataGridView1)
+        private void mensColChange(C1FlexGrid grid)
         {
-            foreach (Row dgr in dataGridView1.Rows)
+            foreach (Row dgr in grid.Rows)
             {
                 // Row 0 is the grid's header row, so it is not restyled.
                 if (dgr.Index > 0)
@@ -546,7 +546,7 @@ namespace NorsaTec
                     // anywhere in its text. Matching is case-sensitive.
                     if (fstr.IndexOf("@" + curName) >= 0)
                     {
-                        dgr.Style = dataGridView1.Styles["MensStye"];
+                        dgr.Style = grid.Styles["MensStye"];
                     }
                     else
                     {

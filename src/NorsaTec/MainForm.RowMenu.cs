@@ -745,13 +745,13 @@ namespace NorsaTec
             }
         }
 
-        private bool CheckMute(string tmpName)
+        private bool CheckMute(string screenName)
         {
             // A linear scan over a copy of the list. Matching is on the exact user name, case
             // included.
             foreach (muteInfo pinfo in (muteInfo[])MuteUserList.ToArray(typeof(muteInfo)))
             {
-                if (pinfo.userName == tmpName)
+                if (pinfo.userName == screenName)
                 {
                     return true;
                 }
