@@ -81,9 +81,8 @@ namespace NorsaTec
         private void mi_Click(object sender, EventArgs e)
         {
             string url = ((ToolStripMenuItem)sender).Text;
-            // Menu text starting with "@" opens a user search tab (STtype.UserName).
-            // Text starting with "#" opens a tag search (STtype.TagName). Anything else is treated as
-            // a link.
+            // Menu text starting with "@" opens a user search tab (STtype.UserName). Text starting
+            // with "#" opens a tag search (STtype.TagName). Anything else is treated as a link.
             if (url.IndexOf("@") == 0)
             {
                 SearchTab st = new SearchTab();
@@ -91,8 +90,8 @@ namespace NorsaTec
                 st.textBox3.Text = url;
                 st.comboBox2.SelectedIndex = (int)STtype.UserName;
                 // tabIndex is set to the count before the Add, so it is the new page's position.
-                // getTline(UpdType.Search) then reads the selected tab, which is why SelectedTab must be set
-                // first.
+                // getTline(UpdType.Search) then reads the selected tab, which is why SelectedTab must
+                // be set first.
                 st.tabIndex = this.tabControl4.TabPages.Count;
                 this.tabControl4.TabPages.Add(st);
                 this.tabControl4.SelectedTab = st;

@@ -397,8 +397,8 @@ namespace NorsaTec
                 return fromFile;
             }
 
-            // The lookups in the tables use the original imageUrl, not the rewritten one, and the URL
-            // is escaped for use inside the filter quotes.
+            // The lookups in the tables use the original imageUrl, not the rewritten one, and the
+            // URL is escaped for use inside the filter quotes.
             if (timelineDt.Select("[IMGUrl] = '" + ToSqlEscapeString(imageUrl) + "' AND [IC] IS NOT NULL").Length > 0)
             {
                 return (System.Drawing.Image)timelineDt.Select("IMGUrl = '" + ToSqlEscapeString(imageUrl) + "' AND IC IS NOT NULL")[0]["IC"];
